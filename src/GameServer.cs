@@ -189,7 +189,7 @@ public class GameServer : Singleton<GameServer>
 		}
 
 		// Address
-        m_RPCAddress = "https://gameserver.zenlara.example/service/json";
+        m_RPCAddress = Environment.GetEnvironmentVariable("GAMESERVER_URL") ?? "https://gameserver.zenlara.example/service/json";
 
 		Debug.Log ("[GameServer] Using PROD server");
 
@@ -344,7 +344,7 @@ public class GameServer : Singleton<GameServer>
 			{
 				string host = m_RPCAddress.Replace("http://", string.Empty);
 				host = host.Replace("https://", string.Empty);
-				host = host.Split('/')[0];
+				host = host.Split('/')[0].Split(':')[0];
 				IPAddress[] addresses = Dns.GetHostAddresses(host);
 				if(addresses.Length > 0)
 				{

@@ -314,8 +314,8 @@ public class Main: Singleton<Main> {
 				}
 			}
 
-			// Retried every frame while still NOT_INITIALIZED.
-			if (InApp.State == InAppManager.EState.NOT_INITIALIZED) {
+			// Retried every frame while still INVALID.
+			if (InApp.State == InAppManager.EState.INVALID) {
 				InApp.Initialize();
 			}
 		}	

@@ -127,7 +127,7 @@ public class PlayerData : SaveCheck
     public long WeakMoney
     {
         get { return m_WeakMoney; }
-        // The cap comes from the BANK room level at the moment of the call. There is no lower
+        // The cap comes from the TREASURE room level at the moment of the call. There is no lower
         // bound, so negative values are stored as given.
         set
         {
@@ -202,14 +202,14 @@ public class PlayerData : SaveCheck
     }
 
     /// <summary>
-    /// Fort param 1, plus 135 base, plus 10 per level above 1. Fort param 40 at level 5 gives 40 +
+    /// Heart param 1, plus 135 base, plus 10 per level above 1. Heart param 40 at level 5 gives 40 +
     /// 135 + 40 = 215.
     /// </summary>
     public int MaxHealth
     {
         get
         {
-            float currentValue = m_Rooms[(int)RoomType.FORT].GetParamValue(1);
+            float currentValue = m_Rooms[(int)RoomType.HEART].GetParamValue(1);
             int percentageOfLife = (Level - 1) * LEVEL_HEALTH;
 
             return (int)(currentValue + BASE_HEALTH) + percentageOfLife;
@@ -217,14 +217,14 @@ public class PlayerData : SaveCheck
     }
 
     /// <summary>
-    /// Potion param 1, plus base 1, plus half a point per level above 1, truncated. At level 4 the
+    /// Library param 1, plus base 1, plus half a point per level above 1, truncated. At level 4 the
     /// bonus is (int)1.5 = 1.
     /// </summary>
     public int MaxMana
     {
         get
         {
-            float currentValue = m_Rooms[(int)RoomType.POTION].GetParamValue(1);
+            float currentValue = m_Rooms[(int)RoomType.LIBRARY].GetParamValue(1);
             int percentageOfMana = (int)((Level - 1) * LEVEL_MANA);
 
             return (int)(currentValue + BASE_MANA) + percentageOfMana;
@@ -232,13 +232,13 @@ public class PlayerData : SaveCheck
     }
 
     /// <summary>
-    /// Truncated to int. Without a bank database the param is 0, so WeakMoney is then clamped to 0.
+    /// Truncated to int. Without a treasure database the param is 0, so WeakMoney is then clamped to 0.
     /// </summary>
     public int MaxWeakMoney
     {
         get
         {
-            float currentValue = m_Rooms[(int)RoomType.BANK].GetParamValue(1);
+            float currentValue = m_Rooms[(int)RoomType.TREASURE].GetParamValue(1);
 
             return (int)currentValue;
         }
@@ -394,7 +394,7 @@ public class PlayerData : SaveCheck
 
     /// <summary>
     /// Order matters: rooms must exist and be upgraded before WeakMoney is set, because its setter
-    /// clamps to the BANK capacity. Fort, bank and potion start one level up, and a later load
+    /// clamps to the TREASURE capacity. Heart, treasure and library start one level up, and a later load
     /// overwrites those levels.
     /// </summary>
     protected void Initialize()
@@ -418,10 +418,10 @@ public class PlayerData : SaveCheck
             m_Creatures[i] = new CreatureData((CreatureType)i);
         }
 
-        // Upgrading the fort once : Only in new player data
-        m_Rooms[(int)RoomType.FORT].Upgrade();
-        m_Rooms[(int)RoomType.BANK].Upgrade();
-        m_Rooms[(int)RoomType.POTION].Upgrade();
+        // Upgrading the heart, treasure and library once : Only in new player data
+        m_Rooms[(int)RoomType.HEART].Upgrade();
+        m_Rooms[(int)RoomType.TREASURE].Upgrade();
+        m_Rooms[(int)RoomType.LIBRARY].Upgrade();
 
 		m_ActiveSpells = new SpellType[MAX_ACTIVE_SPELLS];
 		for(int i = 0; i < MAX_ACTIVE_SPELLS; i++)
@@ -502,7 +502,7 @@ public class PlayerData : SaveCheck
 
         if (_Data.TryGetValue("weak", out temp))
         {
-            // Goes through the setter, so it is clamped to the bank capacity held at this moment.
+            // Goes through the setter, so it is clamped to the treasure capacity held at this moment.
             // LoadFromString restores room levels only after this method returns.
             WeakMoney = (long)temp;
         }
@@ -825,7 +825,7 @@ public class PlayerData : SaveCheck
     }
 
     /// <summary>
-    /// Money returns to the start gift by direct assignment, bypassing both the bank clamp and
+    /// Money returns to the start gift by direct assignment, bypassing both the treasure clamp and
     /// Changed(). Strong money, boosts, stats and room, spell and creature objects are not touched
     /// here.
     /// </summary>

@@ -23,7 +23,7 @@ public class SpellBloodRage : SpellData {
 		GameObject FXPreload = (GameObject)GameObject.Instantiate(m_FX);
 		FXPreload.SetActive(true);
 		FXPreload.transform.position = new Vector3(0,-10,0);
-		Destroy(FXPreload, 1);
+		Object.Destroy(FXPreload, 1);
 	}
 	
 	public override void Unload()
@@ -56,7 +56,7 @@ public class SpellBloodRage : SpellData {
 			Tile TileComp = Tile.GetComponent("Tile") as Tile;
 			string FXName = "FX_"+ Type.ToString();
 			// Check if Monster or Minion
-			if( TileComp.GetTileType() == ETileType.PLAYER 
+			if( TileComp.GetTileType() == ETileType.GOBLIN 
 			   || TileComp.GetTileType() == ETileType.GOBLIN_CHAMPION )
 			{
 				// A child named FX_BLOODRAGE marks an already buffed tile, so repeated casts never

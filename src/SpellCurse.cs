@@ -20,7 +20,7 @@ public class SpellCurse : SpellData {
 		GameObject FXPreload = (GameObject)GameObject.Instantiate(m_FX);
 		FXPreload.SetActive(true);
 		FXPreload.transform.position = new Vector3(0,-10,0);
-		Destroy(FXPreload, 1);
+		Object.Destroy(FXPreload, 1);
 	}
 	
 	public override void Unload()

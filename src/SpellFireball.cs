@@ -38,12 +38,12 @@ public class SpellFireball : SpellData {
 		GameObject FXPreload = (GameObject)GameObject.Instantiate(m_FX_1);
 		FXPreload.SetActive(true);
 		FXPreload.transform.position = new Vector3(0,-10,0);
-		Destroy(FXPreload, 2);
+		Object.Destroy(FXPreload, 2);
 		
 		FXPreload = (GameObject)GameObject.Instantiate(m_FX_2);
 		FXPreload.SetActive(true);
 		FXPreload.transform.position = new Vector3(0,-10,0);
-		Destroy(FXPreload, 2);
+		Object.Destroy(FXPreload, 2);
 	}
 	
 	public override void Unload()

@@ -20,7 +20,7 @@ public class SpellGoldVortex : SpellData {
 		GameObject FXPreload = (GameObject)GameObject.Instantiate(m_FX);
 		FXPreload.transform.position = new Vector3(0,-10,0);
 		FXPreload.SetActive(true);
-		Destroy(FXPreload, 1);
+		Object.Destroy(FXPreload, 1);
 	}
 	
 	public override void Unload()

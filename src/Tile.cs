@@ -234,7 +234,7 @@ public class Tile : MonoBehaviour
                 Health = UnityEngine.Random.Range(2, 5);
                 break;
             case ETileType.ENEMY:
-                if (Battle.EnemyChampion == EEnemyChampion.WARRIOR)
+                if (Battle.EnemyChampion == EEnemyChampion.KNIGHT)
                 {
                     Strength = UnityEngine.Random.Range(m_Level - 1, m_Level + 2);
                     // Integer division adds one health point per full 10 levels. Level 25 gives 25
@@ -253,7 +253,7 @@ public class Tile : MonoBehaviour
                 }
                 break;
             case ETileType.ENEMY_CHAMPION:
-                if (Battle.EnemyChampion == EEnemyChampion.WARRIOR)
+                if (Battle.EnemyChampion == EEnemyChampion.KNIGHT)
                 {
                     Strength = m_Level + (m_Level * 2) / 30;
                     Health = m_Level + (m_Level * 3) / 30;

@@ -282,7 +282,7 @@ public class Tutorial : MonoBehaviour
             {
                 // Relies on the SELECT_* objectives being in the same order as RoomType, so the
                 // difference is the room index; AllowSelectRoom relies on the same order.
-                int index = (int)m_Objective - (int)TutorialData.EObjective.SELECT_TREASURE;
+                int index = (int)m_Objective - (int)TutorialData.EObjective.SELECT_HEART;
                 if(m_UIRooms.RoomArrows[index] != null)
                 {
                     if (m_UIRooms.TutoPanel.IsLastPage())
@@ -844,7 +844,7 @@ public class Tutorial : MonoBehaviour
         // matches the current SELECT objective by its enum offset.
         return Instance == null ||
                 Instance.m_Objective == TutorialData.EObjective.NONE || 
-               ((int)Instance.m_Objective - (int)TutorialData.EObjective.SELECT_TREASURE) == (int)_Type;
+               ((int)Instance.m_Objective - (int)TutorialData.EObjective.SELECT_HEART) == (int)_Type;
     }
 
     public static bool AllowFight()
@@ -858,7 +858,7 @@ public class Tutorial : MonoBehaviour
     {
         return Instance == null ||
                 Instance.m_Objective == TutorialData.EObjective.NONE ||
-               ((int)Instance.m_Objective - (int)TutorialData.EObjective.UPGRADE_TREASURE) == (int)_Type;
+               ((int)Instance.m_Objective - (int)TutorialData.EObjective.UPGRADE_HEART) == (int)_Type;
     }
 
     public static bool AllowTouch()

@@ -203,7 +203,7 @@ public class UIAccount : UIBasePanel {
 
 	public void OnLater() {
 		// Players who already chose an avatar are shown their stats instead of closing the panel.
-		if (Singleton<Main>.Instance.Player.Avatar != PlayerData.EAvatar.NOTHING) {
+		if (Singleton<Main>.Instance.Player.Avatar != EAvatar.NONE) {
 			ChangeState(EState.LOGGED_IN);
 		} else {
 			OnBack();

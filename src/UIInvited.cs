@@ -54,7 +54,7 @@ public class UIInvited : MonoBehaviour {
 					if(m_Timer < 0.0f) {
 						// Login starts only from NONE or LOGGED_IN; other account states are
 						// waited out.
-						if(AccountManager.EState.NONE == account.State || AccountManager.EState.LOGGED_IN == account.State) {
+						if(AccountManager.EState.NOT_READY == account.State || AccountManager.EState.LOGGED_IN == account.State) {
 							//First login, or restore
 							if(string.IsNullOrEmpty(Singleton<Main>.Instance.Player.Nickname)
 							|| string.IsNullOrEmpty(Singleton<GameServer>.Instance.FacebookId)

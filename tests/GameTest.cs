@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts from nothing: a fresh data folder, no objects, time 0. StartGame plays the
+/// host's part as example/ does: level main_menu, the Init object, one frame.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+	protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+
+	protected GameTest()
+	{
+		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
+		Engine.Reset();
+		Singleton<Main>.applicationIsQuitting = false;
+	}
+
+	protected static Main StartGame()
+	{
+		Application.LoadLevel("main_menu");
+		new GameObject("Init").AddComponent<Init>();
+		Engine.RunFrame();
+		return Singleton<Main>.Instance;
+	}
+
+	public virtual void Dispose()
+	{
+		Engine.Reset();
+		Singleton<Main>.applicationIsQuitting = false;
+		Directory.Delete(DataPath, true);
+	}
+}
