@@ -52,7 +52,7 @@ public class UIInvited : MonoBehaviour {
 				else {
 					m_Timer -= Time.deltaTime;
 					if(m_Timer < 0.0f) {
-						// Login starts only from NONE or LOGGED_IN; other account states are
+						// Login starts only from NOT_READY or LOGGED_IN; other account states are
 						// waited out.
 						if(AccountManager.EState.NOT_READY == account.State || AccountManager.EState.LOGGED_IN == account.State) {
 							//First login, or restore

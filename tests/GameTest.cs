@@ -16,6 +16,8 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
+		// Offline unless a test starts the server stand-in: nothing listens on this port.
+		Environment.SetEnvironmentVariable("GAMESERVER_URL", "http://127.0.0.1:1/service/json");
 		Engine.Reset();
 		Singleton<Main>.applicationIsQuitting = false;
 	}

@@ -146,8 +146,10 @@ namespace UnityEngine
 		public static void Label(Rect r, string text) { }
 		public static void Box(Rect r, string text) { }
 		public static void Box(Rect r, string text, GUIStyle style) { }
-		public static bool Button(Rect r, string text) { return false; }
-		public static bool Button(Rect r, string text, GUIStyle style) { return false; }
+		/// <summary>The label of the button the player presses: the next Button drawn with it reports the press.</summary>
+		public static string Pressed;
+		public static bool Button(Rect r, string text) { return Button(r, text, null); }
+		public static bool Button(Rect r, string text, GUIStyle style) { if (text != Pressed) return false; Pressed = null; return true; }
 		public static void DrawTexture(Rect r, Texture t) { }
 		public static void BeginGroup(Rect r) { }
 		public static void EndGroup() { }
@@ -169,7 +171,8 @@ namespace UnityEngine
 
 	// Device bridges
 	public delegate void AndroidJavaRunnable();
-	/// <summary>A Java object on the device: calls are logged; an object asked for is another stand-in.</summary>
+	/// <summary>A Java object on the device: calls are logged; an object asked for is another stand-in;
+	/// a runnable handed over is run, as the device's UI thread runs it.</summary>
 	public class AndroidJavaObject : IDisposable
 	{
 		protected readonly string m_Name;
@@ -179,7 +182,11 @@ namespace UnityEngine
 			Debug.Log("AndroidJava " + what + ": " + m_Name + "." + member);
 			return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(m_Name + "." + member) : default(T);
 		}
-		public void Call(string method, params object[] args) { Answer<object>("call", method); }
+		public void Call(string method, params object[] args)
+		{
+			Answer<object>("call", method);
+			foreach (object a in args ?? new object[0]) if (a is AndroidJavaRunnable r) r();
+		}
 		public void Dispose() { }
 	}
 	public class AndroidJavaClass : AndroidJavaObject
