@@ -34,6 +34,8 @@ public abstract class GameTest : IDisposable
 	{
 		Engine.Reset();
 		Singleton<Main>.applicationIsQuitting = false;
-		Directory.Delete(DataPath, true);
+		if (Directory.Exists(DataPath)) {
+			Directory.Delete(DataPath, true);
+		}
 	}
 }
