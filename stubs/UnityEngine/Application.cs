@@ -26,7 +26,7 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static string version { get { return "1.0"; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+		public static SystemLanguage systemLanguage = SystemLanguage.English;
 		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static bool HasProLicense() { return false; }
 
@@ -81,6 +81,7 @@ namespace UnityEngine
 			loadedLevelName = "";
 			loadedLevel = -1;
 			internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			systemLanguage = SystemLanguage.English;
 		}
 	}
 

@@ -182,6 +182,8 @@ namespace UnityEngine
 				for (Type t = c.GetType(); t != typeof(Component); t = t.BaseType) {
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 						if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(c) is Object v && map.TryGetValue(v, out Object nv)) f.SetValue(c, nv);
+						// A list or array is the copy's own, as the engine copies serialized data.
+						else if (!f.IsInitOnly && f.GetValue(c) is IList l) f.SetValue(c, l is Array a ? a.Clone() : Activator.CreateInstance(l.GetType(), l));
 					}
 				}
 			}
