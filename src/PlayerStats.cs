@@ -142,7 +142,7 @@ public class PlayerStats : SaveCheck
     public bool AllowRater
     {
         get { return m_RaterDisplayed == false && m_RaterState < ERaterState.DONE; }
-        set { m_RaterDisplayed = value; }
+        set { m_RaterDisplayed = !value; }
     }
 
     public long TotalPlayTime
@@ -216,7 +216,7 @@ public class PlayerStats : SaveCheck
         get { return m_NbInvites; }
         set
         { 
-            m_NbInvites++;
+            m_NbInvites = value;
             Changed();
         }
     }

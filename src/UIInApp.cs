@@ -363,6 +363,7 @@ public class UIInApp : MonoBehaviour
 		StoreEvents.OnMarketPurchaseCancelled += onMarketPurchaseCancelled;
 		StoreEvents.OnRestoreTransactionsStarted += onRestoreTransactionsStarted;
 		StoreEvents.OnRestoreTransactionsFinished += onRestoreTransactionsFinished;
+		StoreEvents.OnMarketItemsRefreshFinished += onMarketItemsRefreshFinished;
 	}
 	
 	/// <summary>
@@ -384,6 +385,7 @@ public class UIInApp : MonoBehaviour
 		StoreEvents.OnMarketPurchaseCancelled -= onMarketPurchaseCancelled;
 		StoreEvents.OnRestoreTransactionsStarted -= onRestoreTransactionsStarted;
 		StoreEvents.OnRestoreTransactionsFinished -= onRestoreTransactionsFinished;
+		StoreEvents.OnMarketItemsRefreshFinished -= onMarketItemsRefreshFinished;
 	}
 
 	/** Event Handlers **/

@@ -1,0 +1,68 @@
+using System;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using UnityEngine.UI;
+using Xunit;
+
+public class AdsTests : GameTest
+{
+	static GameObject Add(GameObject _Parent, string _Names, params Type[] _Types)
+	{
+		GameObject go = null;
+		foreach (string name in _Names.Split(' ')) {
+			go = new GameObject(name, _Types);
+			go.transform.SetParent(_Parent.transform);
+		}
+		return go;
+	}
+
+	public override void Dispose()
+	{
+		Battle.Gold = 0;
+		Battle.Score = 0;
+		base.Dispose();
+	}
+
+	[Fact]
+	public void NoBannerAdIsReadySoTheSlotStaysBlankUntilAdsAreOffThenStatTipsShow()
+	{
+		Main main = StartGame();
+		UnityEngine.Random.InitState(1);
+		GameObject banner = new GameObject("banner");
+		Text tip = Add(banner, "nopub_info", typeof(Text)).GetComponent<Text>();
+		banner.AddComponent<UIAdBanner>();
+		Engine.RunFrames(60 * 25);
+		Assert.Equal("", tip.text);
+		// A purchase turns ads off: the banner goes and a stat tip shows in its place every 20 s.
+		main.Player.DisableAds = true;
+		Assert.True(Engine.RunUntil(() => tip.text != "", 60 * 45));
+		Assert.Matches(" [0-9]+$", tip.text);
+	}
+
+	[Fact]
+	public void NoRewardedVideoIsReadySoDoubleGoldStaysHiddenAndOnlyAFinishedVideoPays()
+	{
+		Main main = StartGame();
+		GameObject go = new GameObject("score");
+		Add(go, "Result ScoreValue GoldBaseValue GoldScaleTitle GoldBonusValue GoldTotalValue XpBaseValue XpBoostValue XpBoostNb XpBonusValue bg_XpTotal_title exp_text player_level ScoreTitle button_menu button_fight", typeof(Text));
+		Add(go, "bg_gauge", typeof(Slider));
+		Add(go, "animation_lvlup mini_avatar_lose mini_avatar_red mini_avatar_01_bg mini_avatar_02_bg mini_avatar_03_bg");
+		Add(Add(go, "BtVideoGold", typeof(Button)), "Text", typeof(Text));
+		UIScore score = go.AddComponent<UIScore>();
+		Battle.Gold = 50;
+		Battle.Score = 1000;
+		long before = main.Player.Money;
+		score.Open(true);
+		long gold = main.Player.Money;
+		Assert.True(gold > before);
+		Engine.RunFrames(180);
+		GameObject video = GamesTools.UnityTools.FindChildByName(go, "BtVideoGold");
+		Assert.False(video.activeSelf);
+		score.OnGoldVideo();
+		score.OnGoldVideoResult(ShowResult.Skipped);
+		Assert.Equal(gold, main.Player.Money);
+		score.OnGoldVideoResult(ShowResult.Finished);
+		Assert.Equal(2 * gold - before, main.Player.Money);
+		Assert.False(video.GetComponent<Button>().interactable);
+	}
+}
