@@ -1,0 +1,229 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using GamesTools;
+using AState = AccountManager.EState;
+using Method = GameServer.EAuthMethod;
+
+/// <summary>
+/// Job 18 (server account and sign-in) and the cloud save restore, through AccountManager, the
+/// profile panel (UIAccount) and the main menu's account part, against the server stand-in.
+/// </summary>
+public class AccountTests : GameTest
+{
+	/// <summary>Frames to wait for a server answer; each waiting frame also gives the HTTP
+	/// request a millisecond.</summary>
+	const int Budget = 3000;
+
+	static GameServer Server { get { return Singleton<GameServer>.Instance; } }
+
+	/// <summary>Ends this install (quit) and starts the game in the data folder _Folder (under
+	/// DataPath; null: DataPath itself), as another install or the same one started again.</summary>
+	protected Main Restart(string _Folder)
+	{
+		Engine.Quit();
+		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _Folder == null ? DataPath : Path.Combine(DataPath, _Folder));
+		Engine.Reset();
+		Singleton<Main>.applicationIsQuitting = false;
+		Main main = StartGame();
+		Engine.RunFrame();
+		return main;
+	}
+
+	static Main StartOnline()
+	{
+		ServerFixture.Start();
+		Main main = StartGame();
+		Wait(() => Server.HasServerAccount && main.Account.State != AState.BUSY);
+		return main;
+	}
+
+	static void Wait(Func<bool> _Condition)
+	{
+		Assert.True(Engine.RunUntil(() => _Condition() || Sleep(), Budget));
+	}
+
+	static bool Sleep()
+	{
+		Thread.Sleep(1);
+		return false;
+	}
+
+	static void WaitFor(Main _Main, AState _State)
+	{
+		Wait(() => _Main.Account.State == _State);
+	}
+
+	static GameObject Child(GameObject _Parent, string _Name)
+	{
+		GameObject child = new GameObject(_Name);
+		child.transform.SetParent(_Parent.transform);
+		return child;
+	}
+
+	/// <summary>The profile panel as the scene holds it, opened.</summary>
+	static UIAccount OpenPanel()
+	{
+		GameObject go = new GameObject("PanelAccount");
+		go.AddComponent<Animator>();
+		UIAccount panel = go.AddComponent<UIAccount>();
+		panel.PanelNoAccount = Child(go, "PanelNoAccount");
+		panel.PanelLogin = Child(go, "PanelLogin");
+		panel.PanelLoggedIn = Child(go, "PanelLoggedIn");
+		foreach (string name in new[] { "account_title", "account_desc", "account_infos" }) {
+			Child(go, name).AddComponent<Text>();
+		}
+		Child(go, "LoginEmail").AddComponent<RectTransform>().gameObject.AddComponent<Button>();
+		foreach (string name in new[] { "Email", "Password", "PasswordConfirm" }) {
+			Child(panel.PanelLogin, "Input" + name).AddComponent<InputField>();
+			Child(panel.PanelLogin, "Check" + name).AddComponent<UIValidInvalid>();
+		}
+		panel.Open();
+		return panel;
+	}
+
+	static T Find<T>(UIAccount _Panel, string _Name) where T : Component
+	{
+		return UnityTools.FindChildComponentdByName<T>(_Panel.gameObject, _Name);
+	}
+
+	/// <summary>The main menu as the scene holds it.</summary>
+	static void BuildMainMenu()
+	{
+		GameObject menu = new GameObject("MainMenu");
+		menu.AddComponent<AudioSource>();
+		MainMenu mainMenu = menu.AddComponent<MainMenu>();
+		mainMenu.GameCredits = Child(menu, "Credits").AddComponent<Credits>();
+		mainMenu.GameCredits.gameObject.SetActive(false);
+		mainMenu.MenuCanvas = Child(menu, "MenuCanvas");
+		mainMenu.PanelLock = Child(menu, "PanelLock");
+		mainMenu.PanelInvited = Child(menu, "PanelInvited");
+		mainMenu.PanelInvited.SetActive(false);
+	}
+
+	[Fact]
+	public void StartWithoutAccountCreatesTheAnonymousProfileKeptByTheNextStart()
+	{
+		Main main = StartOnline();
+		Assert.Equal(AState.NOT_READY, main.Account.State);
+		Assert.Equal(Method.NONE, Server.AuthMethod);
+		string id = Server.UserId;
+
+		main = Restart(null);
+		Assert.Equal(AState.NOT_READY, main.Account.State);
+		Assert.Equal(id, Server.UserId);
+	}
+
+	[Theory]
+	[InlineData(Method.FACEBOOK)]
+	[InlineData(Method.GOOGLE)]
+	public void SocialSignInFromTheProfilePanelIsLoggedInAndKeptByTheNextStart(Method _Method)
+	{
+		Main main = StartOnline();
+		UIAccount panel = OpenPanel();
+		Assert.True(panel.PanelNoAccount.activeSelf);
+		if (_Method == Method.FACEBOOK) panel.OnLoginAccount(); else panel.OnLoginGoogle();
+		Wait(() => panel.PanelLoggedIn.activeSelf);
+		Assert.Equal(AState.LOGGED_IN, main.Account.State);
+		Assert.Equal(_Method, Server.AuthMethod);
+		Assert.NotEmpty(_Method == Method.FACEBOOK ? Server.FacebookId : Server.GoogleId);
+		Assert.Contains(Server.FriendCode, Find<Text>(panel, "account_infos").text);
+		string id = Server.UserId;
+
+		main = Restart(null);
+		Assert.Equal(AState.LOGGED_IN, main.Account.State);
+		Assert.Equal(id, Server.UserId);
+		Assert.Equal(_Method, Server.AuthMethod);
+	}
+
+	[Theory]
+	[InlineData(0, true)]
+	[InlineData(7200, false)]
+	public void EmailSignInOnAnotherInstallRestoresTheCloudSaveWithMorePlayTime(long _LocalPlayTime, bool _Restored)
+	{
+		Main main = StartOnline();
+		string email = Guid.NewGuid().ToString("N") + "@test";
+		main.Player.Nickname = "cloud";
+		main.Player.Experience = 1234;
+		main.Player.Stats.TotalPlayTime = 3600;
+		main.Account.CreateAccount(Method.EMAIL, email, "secret");
+		WaitFor(main, AState.LOGGED_IN);
+		string id = Server.UserId;
+		// The pause saves, then uploads (Main.AutoSave).
+		Engine.Pause(true);
+		Wait(() => UnityEngine.Object.FindObjectsOfType<GameServerRequest>().All(r => r.State > GameServerRequest.EState.RUNNING));
+
+		main = Restart("fresh");
+		WaitFor(main, AState.NOT_READY);
+		main.Player.Stats.TotalPlayTime = _LocalPlayTime;
+		BuildMainMenu();
+		int ends = 0;
+		main.Account.AccountHandler += _Account => ends++;
+		main.Account.Login(Method.EMAIL, false, email, "secret");
+		// Signed in, then the menu's cloud save check.
+		Wait(() => ends == 2);
+		Assert.Equal(AState.LOGGED_IN, main.Account.State);
+		Assert.Equal(id, Server.UserId);
+		Assert.Equal(_Restored ? "cloud" : null, main.Player.Nickname);
+		Assert.Equal(_Restored ? 1234 : 0, main.Player.Experience);
+	}
+
+	[Fact]
+	public void WrongPasswordEndsInErrorWithTheServerMessageShownByThePanel()
+	{
+		Main main = StartOnline();
+		string email = Guid.NewGuid().ToString("N") + "@test";
+		main.Account.CreateAccount(Method.EMAIL, email, "secret");
+		WaitFor(main, AState.LOGGED_IN);
+		// Forgotten on this device: the panel offers to sign in.
+		main.Account.DeleteAccount();
+		Assert.False(Server.HasServerAccount);
+		UIAccount panel = OpenPanel();
+		AState ended = AState.BUSY;
+		GameServerRequest.EErrorCode code = GameServerRequest.EErrorCode.NONE;
+		main.Account.AccountHandler += _Account => { ended = _Account.State; code = _Account.ServerError; };
+		Find<InputField>(panel, "InputEmail").text = email;
+		Find<InputField>(panel, "InputPassword").text = "wrong!";
+		panel.OnLoginEmail();
+		Wait(() => Find<Text>(panel, "account_desc").text == "Wrong password");
+		Assert.Equal(AState.ERROR, ended);
+		Assert.Equal(GameServerRequest.EErrorCode.CLIENT_NOT_AUTHENTICATED, code);
+		// The panel clears the error.
+		Assert.Equal(AState.NOT_READY, main.Account.State);
+		Assert.False(Server.HasServerAccount);
+	}
+
+	[Fact]
+	public void OfflineStartEndsInAServerError()
+	{
+		Main main = StartGame();
+		WaitFor(main, AState.ERROR);
+		Assert.Equal(AccountManager.EError.SERVER_ERROR, main.Account.Error);
+		Assert.Equal(GameServerRequest.EErrorCode.HTTP_ERROR, main.Account.ServerError);
+		Assert.NotEmpty(main.Account.ErrorMessage);
+		Assert.False(Server.HasServerAccount);
+	}
+
+	[Fact]
+	public void FriendsFromTheServerJoinPlayerFriends()
+	{
+		StartOnline();
+		string code = Server.FriendCode;
+		string id = Server.UserId;
+
+		Restart("friend");
+		Wait(() => Server.HasServerAccount);
+		string friendId = Server.UserId;
+		GameServerRequest request = Server.AddFriend(code);
+		Wait(() => request.State == GameServerRequest.EState.SUCCESS);
+
+		Main main = Restart(null);
+		Assert.Equal(id, Server.UserId);
+		Wait(() => main.Player.GetFriendById(friendId) != null);
+		Assert.Single(main.Player.Friends);
+	}
+}
