@@ -86,11 +86,11 @@ public class LocalisedText
         {
             string Language = GetLanguageCodeFromSystemLanguage(Application.systemLanguage);
 
-            // A supported device language takes precedence over the DefaultLocale argument.
-            // Unmapped languages give null and are skipped.
+            // A supported device language becomes the current one; the default locale stays the
+            // fallback for missing text. Unmapped languages give null and are skipped.
             if (!string.IsNullOrEmpty(Language) && m_AvailableLanguages.ContainsValue(Language))
             {
-                m_DefaultLocale = Language;
+                m_CurrentLanguage = Language;
             }
         }
 
@@ -103,7 +103,7 @@ public class LocalisedText
 
         // Must be set before SetLanguage, which throws while IsInit is false.
         IsInit = true;
-        SetLanguage(m_DefaultLocale);
+        SetLanguage(IsValid() ? m_CurrentLanguage : m_DefaultLocale);
     }
 
     public bool IsInitialized()

@@ -141,7 +141,7 @@ public class Main: Singleton<Main> {
 					if (extras.Contains("fb_app_id")) {
 						isInvite = true;
 					}
-				} else if (nObj.GetType() == typeof(IDictionary<string, object>)) {
+				} else if (nObj is IDictionary<string, object>) {
 					dictionary = (IDictionary<string, object>)nObj;
 					Debug.Log("[DeepLink] extras dict has " + dictionary.Count + " keys");
 					if (dictionary.ContainsKey("fb_app_id")) {

@@ -502,9 +502,9 @@ public class PlayerData : SaveCheck
 
         if (_Data.TryGetValue("weak", out temp))
         {
-            // Goes through the setter, so it is clamped to the treasure capacity held at this moment.
-            // LoadFromString restores room levels only after this method returns.
-            WeakMoney = (long)temp;
+            // Set directly, not through the clamping setter: LoadFromString restores the room levels
+            // that give the treasure capacity only after this method returns.
+            m_WeakMoney = (long)temp;
         }
 
         if (_Data.TryGetValue("strong", out temp))
@@ -846,7 +846,7 @@ public class PlayerData : SaveCheck
 
     /// <summary>
     /// When no own change is flagged, children are checked in order and the scan stops at the first
-    /// changed one. Its change is copied onto this profile via Changed(). Friends are not checked.
+    /// changed one. Its change is copied onto this profile via Changed(). Friends are checked last.
     /// </summary>
     public override bool HasChanged()
     {
@@ -893,6 +893,11 @@ public class PlayerData : SaveCheck
                 Debug.Log("AutoSave: Tutorial has changed.");
                 Changed();
                 return true;
+            }
+
+            if (Friends.Exists(f => f.HasChanged()))
+            {
+                Changed();
             }
         }
 

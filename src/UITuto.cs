@@ -14,7 +14,7 @@ public class UITuto: MonoBehaviour
 	private Animator m_Animator;
 	private Text m_Dialog;
 	private Text m_Objective;
-	private string[] m_PagesText;
+	private string[] m_PagesText = new string[0];
 	private string m_ObjectiveText;
 
 
@@ -142,7 +142,7 @@ public class UITuto: MonoBehaviour
 	public bool IsLastPage()
 	{
 		// E.g. with 3 pages this is true from index 2 on; ">=" keeps it true once the index runs
-		// past the end.
+		// past the end, and before any Open (no pages).
 		return m_CurrentPage >= m_PagesText.Length-1;
 	}
 
