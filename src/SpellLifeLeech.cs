@@ -109,7 +109,6 @@ public class SpellLifeLeech : SpellData
 
     Debug.Log("Casting Life Leech level " + m_Level + " => " + nb_leech + " leechs of " + leech_value + " dmg");
     m_Timer = 0f;
-    m_Running = true;
     m_SecondFx = false;
     m_Leeched = 0;
 
@@ -128,14 +127,15 @@ public class SpellLifeLeech : SpellData
       }
     }
 
-    // Returns false when the board has no enemy tiles, but the timer and flags above have already
-    // been reset.
+    // Returns false when the board has no enemy tiles, after the timer and flags above are reset.
+    // m_Running is only set once there is a target, so Update never reads a missing m_FXList.
     if(free_tiles.Count == 0)
     {
       // No customers ...
       return false;
     }
 
+    m_Running = true;
     m_FXList = new ArrayList(nb_leech);
 
     // Each pass counts as an attempt, even one that only drops a dead tile. A tile that survives

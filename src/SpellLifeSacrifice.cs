@@ -89,7 +89,6 @@ public class SpellLifeSacrifice : SpellData
 
     Debug.Log("Casting Life Sacrifice level " + m_Level + " => " + nb_leech + " leechs of " + leech_value + " dmg");
     m_Timer = 0f;
-    m_Running = true;
     m_SecondFx = false;
     m_Leeched = 0;
 
@@ -109,12 +108,14 @@ public class SpellLifeSacrifice : SpellData
     }
 
     // Returns false when no goblin tiles exist, after the timer and flags are already reset.
+    // m_Running is only set once there is a target, so Update never reads a missing m_FXList.
     if(free_tiles.Count == 0)
     {
       // No customers ...
       return false;
     }
 
+    m_Running = true;
     m_FXList = new ArrayList(nb_leech);
 
     // Each pass counts as an attempt, including passes that only drop a dead tile. A surviving
