@@ -175,6 +175,7 @@ public class UIFriend : MonoBehaviour
 			
 			// remove friend, refresh list
 			Main.Instance.Player.Friends.Remove(m_FriendData);
+			Main.Instance.Player.Changed();
 			m_UIList.BuildFriendList();
 		}
 	}
