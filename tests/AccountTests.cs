@@ -58,13 +58,6 @@ public class AccountTests : GameTest
 		Wait(() => _Main.Account.State == _State);
 	}
 
-	static GameObject Child(GameObject _Parent, string _Name)
-	{
-		GameObject child = new GameObject(_Name);
-		child.transform.SetParent(_Parent.transform);
-		return child;
-	}
-
 	/// <summary>The profile panel as the scene holds it, opened.</summary>
 	static UIAccount OpenPanel()
 	{

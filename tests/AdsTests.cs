@@ -6,15 +6,6 @@ using Xunit;
 
 public class AdsTests : GameTest
 {
-	static GameObject Add(GameObject _Parent, string _Names, params Type[] _Types)
-	{
-		GameObject go = null;
-		foreach (string name in _Names.Split(' ')) {
-			go = new GameObject(name, _Types);
-			go.transform.SetParent(_Parent.transform);
-		}
-		return go;
-	}
 
 	public override void Dispose()
 	{
@@ -29,7 +20,7 @@ public class AdsTests : GameTest
 		Main main = StartGame();
 		UnityEngine.Random.InitState(1);
 		GameObject banner = new GameObject("banner");
-		Text tip = Add(banner, "nopub_info", typeof(Text)).GetComponent<Text>();
+		Text tip = Child(banner, "nopub_info", typeof(Text)).GetComponent<Text>();
 		banner.AddComponent<UIAdBanner>();
 		Engine.RunFrames(60 * 25);
 		Assert.Equal("", tip.text);
@@ -44,10 +35,10 @@ public class AdsTests : GameTest
 	{
 		Main main = StartGame();
 		GameObject go = new GameObject("score");
-		Add(go, "Result ScoreValue GoldBaseValue GoldScaleTitle GoldBonusValue GoldTotalValue XpBaseValue XpBoostValue XpBoostNb XpBonusValue bg_XpTotal_title exp_text player_level ScoreTitle button_menu button_fight", typeof(Text));
-		Add(go, "bg_gauge", typeof(Slider));
-		Add(go, "animation_lvlup mini_avatar_lose mini_avatar_red mini_avatar_01_bg mini_avatar_02_bg mini_avatar_03_bg");
-		Add(Add(go, "BtVideoGold", typeof(Button)), "Text", typeof(Text));
+		Child(go, "Result ScoreValue GoldBaseValue GoldScaleTitle GoldBonusValue GoldTotalValue XpBaseValue XpBoostValue XpBoostNb XpBonusValue bg_XpTotal_title exp_text player_level ScoreTitle button_menu button_fight", typeof(Text));
+		Child(go, "bg_gauge", typeof(Slider));
+		Child(go, "animation_lvlup mini_avatar_lose mini_avatar_red mini_avatar_01_bg mini_avatar_02_bg mini_avatar_03_bg");
+		Child(Child(go, "BtVideoGold", typeof(Button)), "Text", typeof(Text));
 		UIScore score = go.AddComponent<UIScore>();
 		Battle.Gold = 50;
 		Battle.Score = 1000;

@@ -30,6 +30,22 @@ public abstract class GameTest : IDisposable
 		return Singleton<Main>.Instance;
 	}
 
+	/// <summary>
+	/// Objects as a scene holds them: one under _Parent (a root when null) for each name in _Names,
+	/// separated by spaces, with the given components. Returns the last one.
+	/// </summary>
+	protected static GameObject Child(GameObject _Parent, string _Names, params Type[] _Components)
+	{
+		GameObject go = null;
+		foreach (string name in _Names.Split(' ')) {
+			go = new GameObject(name, _Components);
+			if (_Parent != null) {
+				go.transform.SetParent(_Parent.transform);
+			}
+		}
+		return go;
+	}
+
 	public virtual void Dispose()
 	{
 		Engine.Reset();

@@ -7,13 +7,6 @@ public class IntroTests : GameTest
 {
 	GameObject m_SelectChar, m_Intro, m_Dialog;
 
-	static GameObject Child(GameObject _Parent, string _Name, params Type[] _Components)
-	{
-		GameObject go = new GameObject(_Name, _Components);
-		go.transform.SetParent(_Parent.transform);
-		return go;
-	}
-
 	/// <summary>The intro scene: GameIntro with its character screen and its intro, both hidden.</summary>
 	void BuildIntroScene()
 	{

@@ -14,23 +14,23 @@ public class LairTests : GameTest
 	/// </summary>
 	static UILair BuildLair()
 	{
-		GameObject root = Node(null, "lair");
+		GameObject root = Child(null, "lair");
 		root.SetActive(false);
 		UILair lair = root.AddComponent<UILair>();
-		GameObject group = Node(root, "creatures");
-		GameObject panel = Node(null, "creature_panel");
+		GameObject group = Child(root, "creatures");
+		GameObject panel = Child(null, "creature_panel");
 		panel.SetActive(false);
 		UICreatureDetails details = panel.AddComponent<UICreatureDetails>();
 		foreach (string name in new[] { "bg_name", "bg_text_ambiant", "button_ok" })
-			Node(panel, name, typeof(Text));
-		details.Unknown = Node(panel, "unknown");
+			Child(panel, name, typeof(Text));
+		details.Unknown = Child(panel, "unknown");
 		for (int i = 0; i < 7; i++)
 		{
-			GameObject bt = Node(group, "bt_" + Names[i]);
+			GameObject bt = Child(group, "bt_" + Names[i]);
 			foreach (string name in new[] { "bg_creature", Names[i], "unknown" })
-				Node(bt, name);
+				Child(bt, name);
 			lair.CreatureButtons[i] = bt.AddComponent<UICreatureButton>();
-			details.Creatures[i] = Node(panel, "portrait_" + Names[i]);
+			details.Creatures[i] = Child(panel, "portrait_" + Names[i]);
 		}
 		lair.CreaturePanel = panel;
 		root.SetActive(true);

@@ -10,13 +10,13 @@ public class LibraryTests : GameTest
 	/// </summary>
 	static void SpellButton(GameObject _Parent, string _Name)
 	{
-		GameObject go = Node(_Parent, _Name);
-		GameObject bt = Node(go, "spell_button", typeof(Image), typeof(Button));
+		GameObject go = Child(_Parent, _Name);
+		GameObject bt = Child(go, "spell_button", typeof(Image), typeof(Button));
 		UISpellButton button = go.AddComponent<UISpellButton>();
 		button.IcoSpell = bt.GetComponent<Image>();
 		button.BtSpell = bt.GetComponent<Button>();
 		foreach (string name in new[] { "ico_endturn", "spell_glow", "ico_spell_lvl1", "ico_spell_lvl2", "ico_spell_lvl3", "ico_lock" })
-			Node(go, name);
+			Child(go, name);
 	}
 
 	/// <summary>
@@ -24,7 +24,7 @@ public class LibraryTests : GameTest
 	/// </summary>
 	static GameObject Panel(string _Name)
 	{
-		GameObject go = Node(null, _Name, typeof(Animator));
+		GameObject go = Child(null, _Name, typeof(Animator));
 		go.GetComponent<Animator>().SetBool("isHidden", true);
 		go.SetActive(false);
 		return go;
@@ -36,36 +36,36 @@ public class LibraryTests : GameTest
 	static UILibrary BuildLibrary()
 	{
 		GameObject select = Panel("spell_select");
-		Node(select, "spell_select_title", typeof(Text));
+		Child(select, "spell_select_title", typeof(Text));
 		for (int i = 1; i <= 10; i++)
 		{
-			GameObject group = Node(select, "spellselect_group_" + i);
+			GameObject group = Child(select, "spellselect_group_" + i);
 			SpellButton(group, "spell");
-			Node(group, "Spell_name", typeof(Text));
-			Node(group, "hlight_spell");
+			Child(group, "Spell_name", typeof(Text));
+			Child(group, "hlight_spell");
 		}
 		select.AddComponent<UISelectSpell>();
 
 		GameObject upgrade = Panel("spells_upgrade");
 		foreach (string name in new[] { "button_valid", "button_cancel", "button_reset", "Panel_name", "text_skillpoints" })
-			Node(upgrade, name, typeof(Text));
-		Node(upgrade, "scroll_mask", typeof(ScrollRect));
+			Child(upgrade, name, typeof(Text));
+		Child(upgrade, "scroll_mask", typeof(ScrollRect));
 		for (int i = 1; i <= 10; i++)
 		{
-			GameObject group = Node(upgrade, "spellunlock_group_" + i);
+			GameObject group = Child(upgrade, "spellunlock_group_" + i);
 			SpellButton(group, "spell_element");
-			Node(group, "spell_name", typeof(Text));
-			Node(group, "upgrade_cost", typeof(Text));
-			Node(group, "button_upgrade", typeof(Button));
-			Node(group, "ico_upgrade");
-			Node(group, "ico_unlock");
+			Child(group, "spell_name", typeof(Text));
+			Child(group, "upgrade_cost", typeof(Text));
+			Child(group, "button_upgrade", typeof(Button));
+			Child(group, "ico_upgrade");
+			Child(group, "ico_unlock");
 		}
 		upgrade.AddComponent<UIUpgradeSpell>();
 
-		GameObject root = Node(null, "library");
+		GameObject root = Child(null, "library");
 		root.SetActive(false);
-		Node(root, "button_spells_panel", typeof(Text));
-		GameObject slots = Node(root, "bg_spells_panel");
+		Child(root, "button_spells_panel", typeof(Text));
+		GameObject slots = Child(root, "bg_spells_panel");
 		for (int i = 1; i <= PlayerData.MAX_ACTIVE_SPELLS; i++)
 			SpellButton(slots, "spell_group_0" + i);
 		UILibrary library = root.AddComponent<UILibrary>();

@@ -6,15 +6,6 @@ using Xunit;
 
 public class MenuTests : GameTest
 {
-	static GameObject Add(GameObject _Parent, string _Names, params Type[] _Types)
-	{
-		GameObject go = null;
-		foreach (string name in _Names.Split(' ')) {
-			go = new GameObject(name, _Types);
-			go.transform.SetParent(_Parent.transform);
-		}
-		return go;
-	}
 
 	static T Get<T>(GameObject _Root, string _Name) where T : Component
 	{
@@ -26,8 +17,8 @@ public class MenuTests : GameTest
 	{
 		GameObject go = new GameObject(typeof(T).Name, typeof(Animator));
 		go.SetActive(false);
-		Add(go, _Texts, typeof(Text));
-		if (_Buttons != null) Add(go, _Buttons, typeof(Button));
+		Child(go, _Texts, typeof(Text));
+		if (_Buttons != null) Child(go, _Buttons, typeof(Button));
 		return go.AddComponent<T>();
 	}
 
@@ -35,8 +26,8 @@ public class MenuTests : GameTest
 	MainMenu BuildMenu()
 	{
 		GameObject canvas = new GameObject("Canvas", typeof(Animator));
-		Add(canvas, "button_play button_profile button_options button_credits button_moregames", typeof(Text));
-		Add(canvas, "button_bonus", typeof(Button), typeof(Text));
+		Child(canvas, "button_play button_profile button_options button_credits button_moregames", typeof(Text));
+		Child(canvas, "button_bonus", typeof(Button), typeof(Text));
 		UIMainMenu ui = canvas.AddComponent<UIMainMenu>();
 		ui.PanelOptions = Panel<UIOptions>("sfx_title music_title button_support button_visitus button_back Options_title version_title", "button_MusicOn button_MusicOff button_SfxOff button_SfxOn");
 		GameObject credits = new GameObject("Credits");
@@ -130,9 +121,9 @@ public class MenuTests : GameTest
 		Application.LoadLevel("bonus_loader");
 		Engine.RunFrame();
 		GameObject go = new GameObject("Bonus");
-		Add(go, "bonus_title", typeof(Text));
+		Child(go, "bonus_title", typeof(Text));
 		UIBonus bonus = go.AddComponent<UIBonus>();
-		bonus.PicturesList = new[] { Add(go, "pic1"), Add(go, "pic2"), Add(go, "pic3") };
+		bonus.PicturesList = new[] { Child(go, "pic1"), Child(go, "pic2"), Child(go, "pic3") };
 		bonus.PicturesName = new[] { "bonus" };
 		Engine.RunFrame();
 		Func<int> shown = () => Array.FindIndex(bonus.PicturesList, p => p.activeSelf);
@@ -157,13 +148,13 @@ public class MenuTests : GameTest
 	static UIRater BuildRooms()
 	{
 		GameObject go = new GameObject("rooms_ui", typeof(AudioSource));
-		Add(go, "room_lvl_01 room_lvl_02 room_lvl_03 room_lvl_04 room_lvl_05");
-		GameObject top = Add(go, "bg_top");
-		Add(Add(Add(top, "button_upgrade"), "Button", typeof(Button)), "Text", typeof(Text));
-		Add(Add(top, "bg_mini_skillpoints"), "MiniSkillPointsNb", typeof(Text));
-		Add(Add(go, "bg_xpboost_nb"), "XpBoostNb", typeof(Text));
-		Add(go, "gold_Text button_battle button_shop button_help Text_room_description", typeof(Text));
-		Add(go, "button_room1 button_room2 button_room3 button_room4 button_room5", typeof(Button), typeof(Text));
+		Child(go, "room_lvl_01 room_lvl_02 room_lvl_03 room_lvl_04 room_lvl_05");
+		GameObject top = Child(go, "bg_top");
+		Child(Child(Child(top, "button_upgrade"), "Button", typeof(Button)), "Text", typeof(Text));
+		Child(Child(top, "bg_mini_skillpoints"), "MiniSkillPointsNb", typeof(Text));
+		Child(Child(go, "bg_xpboost_nb"), "XpBoostNb", typeof(Text));
+		Child(go, "gold_Text button_battle button_shop button_help Text_room_description", typeof(Text));
+		Child(go, "button_room1 button_room2 button_room3 button_room4 button_room5", typeof(Button), typeof(Text));
 		UIRooms rooms = go.AddComponent<UIRooms>();
 		GameObject hidden = new GameObject("hidden");
 		hidden.SetActive(false);

@@ -5,13 +5,6 @@ using Xunit;
 
 public class RoomTests : GameTest
 {
-	internal static GameObject Node(GameObject _Parent, string _Name, params Type[] _Components)
-	{
-		GameObject go = new GameObject(_Name, _Components);
-		if (_Parent != null)
-			go.transform.SetParent(_Parent.transform);
-		return go;
-	}
 
 	/// <summary>
 	/// The rooms screen as the scene holds it: the children UIRooms looks up, its panels, and the
@@ -19,33 +12,33 @@ public class RoomTests : GameTest
 	/// </summary>
 	internal static UIRooms BuildRooms()
 	{
-		GameObject ui = Node(null, "rooms_ui", typeof(AudioSource));
-		Node(ui, "Text_room_description", typeof(Text));
+		GameObject ui = Child(null, "rooms_ui", typeof(AudioSource));
+		Child(ui, "Text_room_description", typeof(Text));
 		for (int i = 1; i <= 5; i++)
 		{
-			Node(ui, "room_lvl_0" + i);
-			Node(ui, "button_room" + i, typeof(Button), typeof(Text));
+			Child(ui, "room_lvl_0" + i);
+			Child(ui, "button_room" + i, typeof(Button), typeof(Text));
 		}
-		GameObject top = Node(ui, "bg_top");
-		Node(Node(Node(top, "button_upgrade"), "Button", typeof(Button)), "Text", typeof(Text));
-		Node(Node(top, "bg_mini_skillpoints"), "MiniSkillPointsNb", typeof(Text));
-		Node(Node(ui, "bg_xpboost_nb"), "XpBoostNb", typeof(Text));
+		GameObject top = Child(ui, "bg_top");
+		Child(Child(Child(top, "button_upgrade"), "Button", typeof(Button)), "Text", typeof(Text));
+		Child(Child(top, "bg_mini_skillpoints"), "MiniSkillPointsNb", typeof(Text));
+		Child(Child(ui, "bg_xpboost_nb"), "XpBoostNb", typeof(Text));
 		foreach (string name in new[] { "gold_Text", "button_battle", "button_shop", "button_help" })
-			Node(ui, name, typeof(Text));
-		GameObject help = Node(ui, "help_panel", typeof(Animator), typeof(UIHelpPanel));
-		Node(help, "Panel_name", typeof(Text));
-		Node(help, "Panel_text", typeof(Text));
+			Child(ui, name, typeof(Text));
+		GameObject help = Child(ui, "help_panel", typeof(Animator), typeof(UIHelpPanel));
+		Child(help, "Panel_name", typeof(Text));
+		Child(help, "Panel_text", typeof(Text));
 		help.SetActive(false);
 		UIRooms rooms = ui.AddComponent<UIRooms>();
 		rooms.HelpPanel = help.GetComponent<UIHelpPanel>();
-		GameObject tuto = Node(ui, "tuto", typeof(Animator), typeof(UITuto));
-		Node(tuto, "tuto_text", typeof(Text));
-		Node(tuto, "tuto_objective", typeof(Text));
+		GameObject tuto = Child(ui, "tuto", typeof(Animator), typeof(UITuto));
+		Child(tuto, "tuto_text", typeof(Text));
+		Child(tuto, "tuto_objective", typeof(Text));
 		rooms.TutoPanel = tuto.GetComponent<UITuto>();
-		rooms.Rater = Node(ui, "rater", typeof(UIRater)).GetComponent<UIRater>();
+		rooms.Rater = Child(ui, "rater", typeof(UIRater)).GetComponent<UIRater>();
 		rooms.TutoPanel.gameObject.SetActive(false);
 		rooms.Rater.gameObject.SetActive(false);
-		Node(null, "room_treasure", typeof(FXRoomUpgrade));
+		Child(null, "room_treasure", typeof(FXRoomUpgrade));
 		Engine.RunFrame();
 		rooms.OnEndLoading();
 		return rooms;
@@ -127,11 +120,11 @@ public class RoomTests : GameTest
 		PlayerData player = StartGame().Player;
 		player.Avatar = EAvatar.BLADE_DEMON;
 		player.GetRoomData(RoomType.HEART).Upgrade();
-		GameObject header = Node(null, "header");
+		GameObject header = Child(null, "header");
 		for (int i = 1; i <= 3; i++)
-			Node(header, "mini_avatar_0" + i + "_bg");
+			Child(header, "mini_avatar_0" + i + "_bg");
 		foreach (string name in new[] { "avatar_lvl", "life_amount", "mana_amount" })
-			Node(header, name, typeof(Text));
+			Child(header, name, typeof(Text));
 		header.AddComponent<UIHeart>();
 		Engine.RunFrame();
 		Func<string, GameObject> child = _Name => GamesTools.UnityTools.FindChildByName(header, _Name);

@@ -15,13 +15,6 @@ public class SceneHelperTests : GameTest
 		void Update() { if (Act != null) Act(); Act = null; }
 	}
 
-	static GameObject Child(GameObject _Parent, string _Name)
-	{
-		GameObject go = new GameObject(_Name);
-		go.transform.SetParent(_Parent.transform);
-		return go;
-	}
-
 	// The scene's main camera: trail items are laid under it.
 	static Transform MainCamera()
 	{

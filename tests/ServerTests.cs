@@ -58,13 +58,6 @@ public abstract class ServerGameTest : GameTest
 		return StartOnServer();
 	}
 
-	static GameObject Child(GameObject _Parent, string _Name, params Type[] _Components)
-	{
-		GameObject go = new GameObject(_Name, _Components);
-		go.transform.SetParent(_Parent.transform);
-		return go;
-	}
-
 	/// <summary>The friends panel as the scene holds it (one friend slot, the dialog box), opened.</summary>
 	protected static UIFriendsList OpenFriendsList()
 	{

@@ -8,18 +8,12 @@ using Xunit;
 
 public class StoreTests : GameTest
 {
-	static GameObject Add(GameObject _Parent, string _Name, params Type[] _Types)
-	{
-		GameObject go = new GameObject(_Name, _Types);
-		go.transform.SetParent(_Parent.transform);
-		return go;
-	}
 
 	static GameObject Item(GameObject _Go)
 	{
-		Add(_Go, "Title", typeof(Text));
-		Add(_Go, "Description", typeof(Text));
-		Add(_Go, "button_buy", typeof(Button), typeof(Text));
+		Child(_Go, "Title", typeof(Text));
+		Child(_Go, "Description", typeof(Text));
+		Child(_Go, "button_buy", typeof(Button), typeof(Text));
 		return _Go;
 	}
 
@@ -27,16 +21,16 @@ public class StoreTests : GameTest
 	static UIInApp BuildShop()
 	{
 		GameObject shop = new GameObject("inapp");
-		GameObject top = Add(shop, "inapp_top");
-		Add(top, "button_boost", typeof(Button), typeof(Text));
-		Add(top, "button_gold", typeof(Button), typeof(Text));
-		GameObject gold = Add(shop, "panel_gold");
-		Add(gold, "gold_info", typeof(Text));
-		for (int i = 1; i <= 3; i++) Item(Add(gold, "gold_inapp_" + i));
-		GameObject boost = Add(shop, "panel_boost");
-		Add(Item(Add(boost, "xp_boost")), "nb_boost", typeof(Text));
-		Add(Item(Add(boost, "full_boost")), "button_restore", typeof(Button), typeof(Text));
-		for (int i = 1; i <= 2; i++) Add(Add(boost, "xpboost_buy_" + i), "Text", typeof(Text));
+		GameObject top = Child(shop, "inapp_top");
+		Child(top, "button_boost", typeof(Button), typeof(Text));
+		Child(top, "button_gold", typeof(Button), typeof(Text));
+		GameObject gold = Child(shop, "panel_gold");
+		Child(gold, "gold_info", typeof(Text));
+		for (int i = 1; i <= 3; i++) Item(Child(gold, "gold_inapp_" + i));
+		GameObject boost = Child(shop, "panel_boost");
+		Child(Item(Child(boost, "xp_boost")), "nb_boost", typeof(Text));
+		Child(Item(Child(boost, "full_boost")), "button_restore", typeof(Button), typeof(Text));
+		for (int i = 1; i <= 2; i++) Child(Child(boost, "xpboost_buy_" + i), "Text", typeof(Text));
 		UIInApp ui = shop.AddComponent<UIInApp>();
 		ui.PanelGold = gold;
 		ui.PanelBoost = boost;

@@ -5,12 +5,6 @@ using Xunit;
 
 public class TutorialTests : RestartTest
 {
-	static GameObject Child(GameObject _Parent, string _Name, params Type[] _Components)
-	{
-		GameObject go = new GameObject(_Name, _Components);
-		go.transform.SetParent(_Parent.transform);
-		return go;
-	}
 
 	/// <summary>A new player as the character screen leaves them: tutorial started, avatar and name.</summary>
 	static Main NewPlayer()
