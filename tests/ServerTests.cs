@@ -97,6 +97,7 @@ public abstract class ServerGameTest : GameTest
 		Dictionary<string, object> data = new Dictionary<string, object> { { "uid", _Id }, { "nick", _Name }, { "lvl", _Level } };
 		FriendData friend = new FriendData(ref data);
 		_Main.Player.Friends.Add(friend);
+		_Main.Player.Changed();
 		return friend;
 	}
 

@@ -1,21 +1,6 @@
-// Stand-in for the engine's UI widgets (UnityEngine.UI) and its UnityEvent: components that keep the
-// values set on them; nothing is drawn. A button's onClick calls its listeners when invoked.
+// Stand-in for the engine's UI widgets (UnityEngine.UI): components that keep the values set on
+// them; nothing is drawn.
 using System.Collections.Generic;
-using UnityEngine.Events;
-
-namespace UnityEngine.Events
-{
-	public delegate void UnityAction();
-
-	public class UnityEvent
-	{
-		readonly List<UnityAction> m_Calls = new List<UnityAction>();
-		public void AddListener(UnityAction call) { m_Calls.Add(call); }
-		public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
-		public void RemoveAllListeners() { m_Calls.Clear(); }
-		public void Invoke() { foreach (UnityAction call in m_Calls.ToArray()) call(); }
-	}
-}
 
 namespace UnityEngine.UI
 {
@@ -55,8 +40,6 @@ namespace UnityEngine.UI
 
 	public class Button : Selectable
 	{
-		public class ButtonClickedEvent : UnityEvent { }
-		public ButtonClickedEvent onClick = new ButtonClickedEvent();
 	}
 
 	public class InputField : Selectable
