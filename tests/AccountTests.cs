@@ -23,13 +23,9 @@ public class AccountTests : GameTest
 
 	/// <summary>Ends this install (quit) and starts the game in the data folder _Folder (under
 	/// DataPath; null: DataPath itself), as another install or the same one started again.</summary>
-	protected Main Restart(string _Folder)
+	Main RestartIn(string _Folder)
 	{
-		Engine.Quit();
-		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _Folder == null ? DataPath : Path.Combine(DataPath, _Folder));
-		Engine.Reset();
-		Singleton<Main>.applicationIsQuitting = false;
-		Main main = StartGame();
+		Main main = Restart(_Folder == null ? DataPath : Path.Combine(DataPath, _Folder));
 		Engine.RunFrame();
 		return main;
 	}
@@ -106,7 +102,7 @@ public class AccountTests : GameTest
 		Assert.Equal(Method.NONE, Server.AuthMethod);
 		string id = Server.UserId;
 
-		main = Restart(null);
+		main = RestartIn(null);
 		Assert.Equal(AState.NOT_READY, main.Account.State);
 		Assert.Equal(id, Server.UserId);
 	}
@@ -127,7 +123,7 @@ public class AccountTests : GameTest
 		Assert.Contains(Server.FriendCode, Find<Text>(panel, "account_infos").text);
 		string id = Server.UserId;
 
-		main = Restart(null);
+		main = RestartIn(null);
 		Assert.Equal(AState.LOGGED_IN, main.Account.State);
 		Assert.Equal(id, Server.UserId);
 		Assert.Equal(_Method, Server.AuthMethod);
@@ -150,7 +146,7 @@ public class AccountTests : GameTest
 		Engine.Pause(true);
 		Wait(() => UnityEngine.Object.FindObjectsOfType<GameServerRequest>().All(r => r.State > GameServerRequest.EState.RUNNING));
 
-		main = Restart("fresh");
+		main = RestartIn("fresh");
 		WaitFor(main, AState.NOT_READY);
 		main.Player.Stats.TotalPlayTime = _LocalPlayTime;
 		BuildMainMenu();
@@ -208,13 +204,13 @@ public class AccountTests : GameTest
 		string code = Server.FriendCode;
 		string id = Server.UserId;
 
-		Restart("friend");
+		RestartIn("friend");
 		Wait(() => Server.HasServerAccount);
 		string friendId = Server.UserId;
 		GameServerRequest request = Server.AddFriend(code);
 		Wait(() => request.State == GameServerRequest.EState.SUCCESS);
 
-		Main main = Restart(null);
+		Main main = RestartIn(null);
 		Assert.Equal(id, Server.UserId);
 		Wait(() => main.Player.GetFriendById(friendId) != null);
 		Assert.Single(main.Player.Friends);

@@ -77,7 +77,7 @@ public class FriendsTests : ServerGameTest
 
 		// The friend, on another device: level 3, a taunt for this player, adds this player by
 		// code, and its save is uploaded.
-		Main main = Restart(Path.Combine(DataPath, "friend"));
+		Main main = RestartOnServer(Path.Combine(DataPath, "friend"));
 		main.Account.PauseTasks = true;
 		main.Player.Nickname = "Bob";
 		main.Player.Experience = 2000;
@@ -87,7 +87,7 @@ public class FriendsTests : ServerGameTest
 		AwaitRequests();
 
 		// Back on this device: the account's tasks read the friends list, then the friend's game.
-		main = Restart(DataPath);
+		main = RestartOnServer(DataPath);
 		Await(() => main.Player.Friends.Count == 1);
 		FriendData bob = main.Player.Friends[0];
 		// Saved before the friend's game arrives: that sync alone must make the next save.

@@ -31,6 +31,21 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>
+	/// Quits, then starts the game again in the data folder _DataPath (null: the same one), as
+	/// another install or the same one started again.
+	/// </summary>
+	protected static Main Restart(string _DataPath = null)
+	{
+		Engine.Quit();
+		if (_DataPath != null) {
+			Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _DataPath);
+		}
+		Engine.Reset();
+		Singleton<Main>.applicationIsQuitting = false;
+		return StartGame();
+	}
+
+	/// <summary>
 	/// Objects as a scene holds them: one under _Parent (a root when null) for each name in _Names,
 	/// separated by spaces, with the given components. Returns the last one.
 	/// </summary>

@@ -43,14 +43,6 @@ public class MenuTests : GameTest
 		return menu;
 	}
 
-	static Main Restart()
-	{
-		Engine.Quit();
-		Engine.Reset();
-		Singleton<Main>.applicationIsQuitting = false;
-		return StartGame();
-	}
-
 	[Fact]
 	public void TheMenuShowsItsButtonsStartsTheMusicAndPlayLoadsTheGame()
 	{

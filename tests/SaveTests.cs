@@ -2,19 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>A game test that can quit the game and start it again on the same data folder.</summary>
-public abstract class RestartTest : GameTest
-{
-	protected static Main Restart()
-	{
-		Engine.Quit();
-		Engine.Reset();
-		Singleton<Main>.applicationIsQuitting = false;
-		return StartGame();
-	}
-}
-
-public class SaveTests : RestartTest
+public class SaveTests : GameTest
 {
 	string SavePath { get { return Path.Combine(DataPath, "savegame.dat"); } }
 

@@ -40,22 +40,20 @@ public abstract class ServerGameTest : GameTest
 	protected static Main StartOnServer()
 	{
 		ServerFixture.Start();
-		Main main = StartGame();
-		Engine.RunFrame();
-		Await(() => Server.HasServerAccount && main.Account.State != AccountManager.EState.BUSY);
-		return main;
+		return Online(StartGame());
 	}
 
-	/// <summary>Quits and starts the game again on the same data folder (or another one).</summary>
-	protected static Main Restart(string _DataPath = null)
+	/// <summary>Quits and starts the game again on the server, on the same data folder (or another one).</summary>
+	protected static Main RestartOnServer(string _DataPath = null)
 	{
-		Engine.Quit();
-		if (_DataPath != null) {
-			Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", _DataPath);
-		}
-		Engine.Reset();
-		Singleton<Main>.applicationIsQuitting = false;
-		return StartOnServer();
+		return Online(Restart(_DataPath));
+	}
+
+	static Main Online(Main _Main)
+	{
+		Engine.RunFrame();
+		Await(() => Server.HasServerAccount && _Main.Account.State != AccountManager.EState.BUSY);
+		return _Main;
 	}
 
 	/// <summary>The friends panel as the scene holds it (one friend slot, the dialog box), opened.</summary>
@@ -147,7 +145,7 @@ public class ServerTests : ServerGameTest
 		// The local save is lost, the login kept: a reinstall.
 		Engine.Quit();
 		File.Delete(Path.Combine(DataPath, "savegame.dat"));
-		main = Restart();
+		main = RestartOnServer();
 		Assert.True(string.IsNullOrEmpty(main.Player.Nickname));
 		main.Account.CheckSavedGame();
 		Await(() => main.Account.State != AccountManager.EState.BUSY);

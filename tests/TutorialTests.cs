@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class TutorialTests : RestartTest
+public class TutorialTests : GameTest
 {
 
 	/// <summary>A new player as the character screen leaves them: tutorial started, avatar and name.</summary>
