@@ -13,14 +13,8 @@ using Method = GameServer.EAuthMethod;
 /// Job 18 (server account and sign-in) and the cloud save restore, through AccountManager, the
 /// profile panel (UIAccount) and the main menu's account part, against the server stand-in.
 /// </summary>
-public class AccountTests : GameTest
+public class AccountTests : ServerGameTest
 {
-	/// <summary>Frames to wait for a server answer; each waiting frame also gives the HTTP
-	/// request a millisecond.</summary>
-	const int Budget = 3000;
-
-	static GameServer Server { get { return Singleton<GameServer>.Instance; } }
-
 	/// <summary>Ends this install (quit) and starts the game in the data folder _Folder (under
 	/// DataPath; null: DataPath itself), as another install or the same one started again.</summary>
 	Main RestartIn(string _Folder)
@@ -30,28 +24,9 @@ public class AccountTests : GameTest
 		return main;
 	}
 
-	static Main StartOnline()
-	{
-		ServerFixture.Start();
-		Main main = StartGame();
-		Wait(() => Server.HasServerAccount && main.Account.State != AState.BUSY);
-		return main;
-	}
-
-	static void Wait(Func<bool> _Condition)
-	{
-		Assert.True(Engine.RunUntil(() => _Condition() || Sleep(), Budget));
-	}
-
-	static bool Sleep()
-	{
-		Thread.Sleep(1);
-		return false;
-	}
-
 	static void WaitFor(Main _Main, AState _State)
 	{
-		Wait(() => _Main.Account.State == _State);
+		Await(() => _Main.Account.State == _State);
 	}
 
 	/// <summary>The profile panel as the scene holds it, opened.</summary>
@@ -97,7 +72,7 @@ public class AccountTests : GameTest
 	[Fact]
 	public void StartWithoutAccountCreatesTheAnonymousProfileKeptByTheNextStart()
 	{
-		Main main = StartOnline();
+		Main main = StartOnServer();
 		Assert.Equal(AState.NOT_READY, main.Account.State);
 		Assert.Equal(Method.NONE, Server.AuthMethod);
 		string id = Server.UserId;
@@ -112,11 +87,11 @@ public class AccountTests : GameTest
 	[InlineData(Method.GOOGLE)]
 	public void SocialSignInFromTheProfilePanelIsLoggedInAndKeptByTheNextStart(Method _Method)
 	{
-		Main main = StartOnline();
+		Main main = StartOnServer();
 		UIAccount panel = OpenPanel();
 		Assert.True(panel.PanelNoAccount.activeSelf);
 		if (_Method == Method.FACEBOOK) panel.OnLoginAccount(); else panel.OnLoginGoogle();
-		Wait(() => panel.PanelLoggedIn.activeSelf);
+		Await(() => panel.PanelLoggedIn.activeSelf);
 		Assert.Equal(AState.LOGGED_IN, main.Account.State);
 		Assert.Equal(_Method, Server.AuthMethod);
 		Assert.NotEmpty(_Method == Method.FACEBOOK ? Server.FacebookId : Server.GoogleId);
@@ -134,7 +109,7 @@ public class AccountTests : GameTest
 	[InlineData(7200, false)]
 	public void EmailSignInOnAnotherInstallRestoresTheCloudSaveWithMorePlayTime(long _LocalPlayTime, bool _Restored)
 	{
-		Main main = StartOnline();
+		Main main = StartOnServer();
 		string email = Guid.NewGuid().ToString("N") + "@test";
 		main.Player.Nickname = "cloud";
 		main.Player.Experience = 1234;
@@ -144,7 +119,7 @@ public class AccountTests : GameTest
 		string id = Server.UserId;
 		// The pause saves, then uploads (Main.AutoSave).
 		Engine.Pause(true);
-		Wait(() => UnityEngine.Object.FindObjectsOfType<GameServerRequest>().All(r => r.State > GameServerRequest.EState.RUNNING));
+		Await(() => UnityEngine.Object.FindObjectsOfType<GameServerRequest>().All(r => r.State > GameServerRequest.EState.RUNNING));
 
 		main = RestartIn("fresh");
 		WaitFor(main, AState.NOT_READY);
@@ -154,7 +129,7 @@ public class AccountTests : GameTest
 		main.Account.AccountHandler += _Account => ends++;
 		main.Account.Login(Method.EMAIL, false, email, "secret");
 		// Signed in, then the menu's cloud save check.
-		Wait(() => ends == 2);
+		Await(() => ends == 2);
 		Assert.Equal(AState.LOGGED_IN, main.Account.State);
 		Assert.Equal(id, Server.UserId);
 		Assert.Equal(_Restored ? "cloud" : null, main.Player.Nickname);
@@ -164,7 +139,7 @@ public class AccountTests : GameTest
 	[Fact]
 	public void WrongPasswordEndsInErrorWithTheServerMessageShownByThePanel()
 	{
-		Main main = StartOnline();
+		Main main = StartOnServer();
 		string email = Guid.NewGuid().ToString("N") + "@test";
 		main.Account.CreateAccount(Method.EMAIL, email, "secret");
 		WaitFor(main, AState.LOGGED_IN);
@@ -178,7 +153,7 @@ public class AccountTests : GameTest
 		Find<InputField>(panel, "InputEmail").text = email;
 		Find<InputField>(panel, "InputPassword").text = "wrong!";
 		panel.OnLoginEmail();
-		Wait(() => Find<Text>(panel, "account_desc").text == "Wrong password");
+		Await(() => Find<Text>(panel, "account_desc").text == "Wrong password");
 		Assert.Equal(AState.ERROR, ended);
 		Assert.Equal(GameServerRequest.EErrorCode.CLIENT_NOT_AUTHENTICATED, code);
 		// The panel clears the error.
@@ -200,19 +175,19 @@ public class AccountTests : GameTest
 	[Fact]
 	public void FriendsFromTheServerJoinPlayerFriends()
 	{
-		StartOnline();
+		StartOnServer();
 		string code = Server.FriendCode;
 		string id = Server.UserId;
 
 		RestartIn("friend");
-		Wait(() => Server.HasServerAccount);
+		Await(() => Server.HasServerAccount);
 		string friendId = Server.UserId;
 		GameServerRequest request = Server.AddFriend(code);
-		Wait(() => request.State == GameServerRequest.EState.SUCCESS);
+		Await(() => request.State == GameServerRequest.EState.SUCCESS);
 
 		Main main = RestartIn(null);
 		Assert.Equal(id, Server.UserId);
-		Wait(() => main.Player.GetFriendById(friendId) != null);
+		Await(() => main.Player.GetFriendById(friendId) != null);
 		Assert.Single(main.Player.Friends);
 	}
 }

@@ -200,14 +200,11 @@ namespace UnityEngine
 		readonly MonoBehaviour m_Owner;
 		readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		object m_Wait;
-		internal readonly IEnumerator Routine;
-		internal string Method;
 		public bool Done { get; private set; }
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			m_Owner = owner;
-			Routine = routine;
 			if (routine != null) m_Stack.Push(routine);
 			else Done = true;
 		}

@@ -148,11 +148,6 @@ namespace UnityEngine
 			c.Step();
 			return c;
 		}
-		public Coroutine StartCoroutine(string method) { return StartCoroutine((IEnumerator)Engine.Call(this, method)); }
-		public Coroutine StartCoroutine(string method, object arg) { return StartCoroutine((IEnumerator)Engine.Call(this, method, arg)); }
-		public void StopCoroutine(Coroutine c) { if (c != null) c.Stop(); }
-		public void StopCoroutine(IEnumerator r) { foreach (Coroutine c in m_Coroutines.ToArray()) if (c.Routine == r) c.Stop(); }
-		public void StopCoroutine(string method) { foreach (Coroutine c in m_Coroutines.ToArray()) if (c.Method == method) c.Stop(); }
 		public void StopAllCoroutines() { foreach (Coroutine c in m_Coroutines.ToArray()) c.Stop(); }
 
 		public void Invoke(string method, float delay) { m_Invokes.Add(new KeyValuePair<string, float>(method, Time.time + delay)); }
