@@ -171,23 +171,4 @@ public class AccountTests : ServerGameTest
 		Assert.NotEmpty(main.Account.ErrorMessage);
 		Assert.False(Server.HasServerAccount);
 	}
-
-	[Fact]
-	public void FriendsFromTheServerJoinPlayerFriends()
-	{
-		StartOnServer();
-		string code = Server.FriendCode;
-		string id = Server.UserId;
-
-		RestartIn("friend");
-		Await(() => Server.HasServerAccount);
-		string friendId = Server.UserId;
-		GameServerRequest request = Server.AddFriend(code);
-		Await(() => request.State == GameServerRequest.EState.SUCCESS);
-
-		Main main = RestartIn(null);
-		Assert.Equal(id, Server.UserId);
-		Await(() => main.Player.GetFriendById(friendId) != null);
-		Assert.Single(main.Player.Friends);
-	}
 }

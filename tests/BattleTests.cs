@@ -127,29 +127,6 @@ public class BattleTests : BoardTest
 		Assert.Equal(Singleton<Main>.Instance.Player.MaxHealth - strikes, Battle.HeartHP);
 	}
 
-	[Theory]
-	[InlineData(true)]
-	[InlineData(false)]
-	public void ClearingTheLastEnemiesWinsBeforeTheyStrikeAndTheirStrikeOnALastHeartPointLoses(bool _LastEnemies)
-	{
-		StartBattle();
-		PlayerData player = Singleton<Main>.Instance.Player;
-		SetTile(35, ETileType.ENEMY, 5, 50).Turn = 1;
-		Battle.HeartHP = 1;
-		if (_LastEnemies) {
-			Battle.EnemiesGroupSize = 2;
-		}
-
-		ChainTwoEnemies();
-
-		Assert.True(Engine.RunUntil(() => Battle.State == Battle.EState.SCORE, 300));
-		Assert.Equal(_LastEnemies, Battle.Win);
-		Assert.Equal(_LastEnemies ? 1 : 0, Battle.HeartHP);
-		Assert.Equal(_LastEnemies ? 1 : -1, player.WinCounter);
-		Assert.Equal(_LastEnemies ? 1 : 0, player.Stats.WinCount[0]);
-		Assert.Equal(_LastEnemies ? 0 : 1, player.Stats.LostCount[0]);
-	}
-
 	/// <summary>Tile 0's neighbours are 1, 6 and 7. Goblins chain with goblins and jokers only; a
 	/// joker joins anything; enemies, gold and champions chain together.</summary>
 	[Theory]

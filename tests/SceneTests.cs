@@ -39,7 +39,8 @@ public class SceneTests : GameTest
 		Assert.False(main.SimpleDialog.IsShown());
 		Assert.False(Engine.QuitRequested);
 		PressBack();
-		main.OnQuitDialog(main.SimpleDialog, UISimpleDialog.EResult.YES);
+		GUI.Pressed = "YES";
+		Engine.RunFrame();
 		Assert.True(Engine.QuitRequested);
 	}
 

@@ -23,7 +23,14 @@ public class ScoreTests : BoardTest
 
 		ChainTwoEnemies();
 
+		// The last enemies cleared win before they strike; otherwise their strike on the last heart
+		// point loses.
 		Assert.True(Engine.RunUntil(() => UI.BattleEndUI.IsOpened(), 300));
+		Assert.Equal(_Win, Battle.Win);
+		Assert.Equal(_Win ? 1 : 0, Battle.HeartHP);
+		Assert.Equal(_Win ? 1 : -1, player.WinCounter);
+		Assert.Equal(_Win ? 1 : 0, player.Stats.WinCount[0]);
+		Assert.Equal(_Win ? 0 : 1, player.Stats.LostCount[0]);
 		UI.BattleEndUI.OnTouch();
 		Assert.True(Engine.RunUntil(() => UI.ScoreUI.gameObject.activeSelf, 300));
 		Assert.Equal(_Score, UnityTools.FindChildComponentdByName<Text>(UI.ScoreUI.gameObject, "ScoreValue").text);
@@ -32,9 +39,10 @@ public class ScoreTests : BoardTest
 		Assert.Equal(xp + _Xp, player.Experience);
 
 		// Fight again: a new board.
+		Tile last = Battle.TileGrid[35];
 		UI.ScoreUI.OnFight();
 		Assert.Equal(Battle.EState.READY, Battle.State);
 		Assert.Equal(Singleton<Main>.Instance.Player.MaxHealth, Battle.HeartHP);
-		Assert.True(Battle.TileGrid[35] != null);
+		Assert.NotSame(last, Battle.TileGrid[35]);
 	}
 }
