@@ -14,11 +14,9 @@ namespace Soomla.Store
 {
 	public interface IStoreAssets
 	{
-		int GetVersion();
 		VirtualCurrency[] GetCurrencies();
 		VirtualGood[] GetGoods();
 		VirtualCurrencyPack[] GetCurrencyPacks();
-		VirtualCategory[] GetCategories();
 	}
 
 	public abstract class VirtualItem

@@ -23,7 +23,6 @@ namespace UnityEngine
 		public static int loadedLevel { get; private set; } = -1;
 		public static bool isLoadingLevel { get { return s_Pending != null; } }
 		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 		public static string version { get { return "1.0"; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
@@ -91,11 +90,6 @@ namespace UnityEngine
 		public const float Step = 1f / 60f;
 		public static float time { get; private set; }
 		public static float deltaTime { get { return Step; } }
-		public static float unscaledDeltaTime { get { return Step; } }
-		public static float realtimeSinceStartup { get { return time; } }
-		public static float timeSinceLevelLoad { get { return time; } }
-		public static int frameCount { get { return Engine.FrameCount; } }
-		public static float timeScale = 1f;
 		internal static void Advance() { time += Step; }
 		internal static void Reset() { time = 0f; }
 	}
@@ -103,14 +97,10 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object m) { Console.WriteLine(m); }
-		public static void Log(object m, Object context) { Log(m); }
 		public static void LogWarning(object m) { Console.WriteLine("Warning: " + m); }
-		public static void LogWarning(object m, Object context) { LogWarning(m); }
 		public static void LogError(object m) { Console.WriteLine("Error: " + m); }
-		public static void LogError(object m, Object context) { LogError(m); }
 		public static void LogException(Exception e) { Console.WriteLine("Exception: " + e); }
 		public static void Break() { }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
 	}
 
 	/// <summary>Key-value settings kept in memory and written to a file in the data folder on Save
@@ -134,53 +124,29 @@ namespace UnityEngine
 
 		internal static void Reload() { s_Values = null; }
 
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 		public static void SetString(string key, string v) { Values[key] = JsonSerializer.SerializeToElement(v); }
 		public static void SetInt(string key, int v) { Values[key] = JsonSerializer.SerializeToElement(v); }
-		public static void SetFloat(string key, float v) { Values[key] = JsonSerializer.SerializeToElement(v); }
-		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string d)
 		{
 			return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : d;
 		}
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int d)
 		{
 			return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out int v) ? v : d;
-		}
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float d)
-		{
-			return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : d;
 		}
 		public static void Save() { if (s_Values != null) File.WriteAllText(FilePath, JsonSerializer.Serialize(s_Values)); }
 	}
 
 	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Menu = 319, Mouse0 = 323 }
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public struct Touch
-	{
-		public int fingerId;
-		public Vector2 position, deltaPosition;
-		public TouchPhase phase;
-	}
-
 	/// <summary>The device's keys and touches: nothing is pressed unless the host presses it.</summary>
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>();
-		public static Vector3 mousePosition;
 		public static int touchCount { get { return 0; } }
 		public static bool anyKey { get { return s_Keys.Count > 0; } }
 		public static bool GetKey(KeyCode k) { return s_Keys.Contains(k); }
-		public static bool GetKeyDown(KeyCode k) { return s_Keys.Contains(k); }
-		public static bool GetMouseButton(int b) { return false; }
-		public static bool GetMouseButtonDown(int b) { return false; }
-		public static bool GetMouseButtonUp(int b) { return false; }
-		public static Touch GetTouch(int i) { return new Touch(); }
 		/// <summary>The host's hand on the device: holds or releases a key.</summary>
 		public static void SetKey(KeyCode k, bool down) { if (down) s_Keys.Add(k); else s_Keys.Remove(k); }
 	}
@@ -193,13 +159,10 @@ namespace UnityEngine
 		public static int height = 1280;
 		public static int sleepTimeout = SleepTimeout.SystemSetting;
 		public static ScreenOrientation orientation = ScreenOrientation.Portrait;
-		public static float dpi { get { return 320f; } }
 	}
 
 	public static class SystemInfo
 	{
 		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-		public static string deviceUniqueIdentifier { get { return "device"; } }
-		public static string deviceModel { get { return "stand-in"; } }
 	}
 }

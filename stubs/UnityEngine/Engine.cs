@@ -178,19 +178,10 @@ namespace UnityEngine
 		internal float m_Seconds;
 		public WaitForSeconds(float seconds) { m_Seconds = seconds; }
 	}
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public void Reset() { }
-	}
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
 		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation = true;
 	}
 
 	/// <summary>A running coroutine: nested enumerators run first; WaitForSeconds, other coroutines
@@ -253,8 +244,7 @@ namespace UnityEngine
 				}
 				object y = top.Current;
 				if (y is WaitForSeconds ws) { m_Wait = Time.time + ws.m_Seconds; return; }
-				if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { m_Stack.Push(nested); continue; }
-				if (y is CustomYieldInstruction cy) { m_Stack.Push(cy); return; }
+				if (y is IEnumerator nested) { m_Stack.Push(nested); continue; }
 				m_Wait = y is Coroutine || y is AsyncOperation || y is WWW ? y : null;
 				return;
 			}

@@ -33,7 +33,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return m_Transform; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return m_Active; } }
 		public bool activeInHierarchy {
 			get { return m_Active && !m_Asset && (m_Transform.parent == null || m_Transform.parent.gameObject.activeInHierarchy); }
@@ -122,14 +121,6 @@ namespace UnityEngine
 		{
 			return Array.FindAll(GetComponentsInChildren<Component>(includeInactive), t.IsInstanceOfType);
 		}
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = transform; t != null; t = t.parent) {
-				T c = t.gameObject.GetComponent<T>();
-				if (c != null) return c;
-			}
-			return default(T);
-		}
 
 		public void SendMessage(string method) { SendMessage(method, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string method, object value) { SendMessage(method, value, SendMessageOptions.RequireReceiver); }
@@ -161,12 +152,6 @@ namespace UnityEngine
 				}
 				if (match && (!name.StartsWith("/") || t.parent == null)) return go;
 			}
-			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			foreach (GameObject go in Engine.Objects) if (!go.m_Destroyed && go.activeInHierarchy && go.tag == tag) return go;
 			return null;
 		}
 
@@ -267,10 +252,6 @@ namespace UnityEngine
 		public int childCount { get { return m_Children.Count; } }
 		public Transform GetChild(int i) { return m_Children[i]; }
 		public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
-		public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
-		public void SetAsLastSibling() { if (m_Parent != null) { m_Parent.m_Children.Remove(this); m_Parent.m_Children.Add(this); } }
-		public void SetAsFirstSibling() { if (m_Parent != null) { m_Parent.m_Children.Remove(this); m_Parent.m_Children.Insert(0, this); } }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
 
 		/// <summary>A child by name, or a path of child names ("a/b"), inactive ones included.</summary>
 		public Transform Find(string path)
@@ -284,7 +265,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string path) { return Find(path); }
 
 		public Vector3 position {
 			get { return m_Parent == null ? localPosition : m_Parent.position + localPosition; }
@@ -294,27 +274,18 @@ namespace UnityEngine
 			get { return m_Parent == null ? localRotation : m_Parent.rotation * localRotation; }
 			set { localRotation = value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-		public Vector3 lossyScale { get { return localScale; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
 		public void Translate(Vector3 v) { localPosition += v; }
-		public void Translate(float x, float y, float z) { localPosition += new Vector3(x, y, z); }
 		public void Rotate(Vector3 e) { localRotation = localRotation * Quaternion.Euler(e); }
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-		public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
 		public void RotateAround(Vector3 point, Vector3 axis, float angle)
 		{
 			Quaternion q = Quaternion.AngleAxis(angle, axis);
 			position = point + q * (position - point);
 			localRotation = q * localRotation;
 		}
-		public void LookAt(Vector3 p) { }
-		public void LookAt(Transform t) { }
-		public Vector3 TransformPoint(Vector3 p) { return position + p; }
-		public Vector3 InverseTransformPoint(Vector3 p) { return p - position; }
 	}
 
 	public class RectTransform : Transform

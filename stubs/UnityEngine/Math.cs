@@ -9,24 +9,18 @@ namespace UnityEngine
 		public float x, y;
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 		public static Vector2 zero { get { return new Vector2(0, 0); } }
-		public static Vector2 one { get { return new Vector2(1, 1); } }
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
 		public float sqrMagnitude { get { return x * x + y * y; } }
 		public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 		public void Normalize() { this = normalized; }
-		public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
-		public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
-		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-		public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
 		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
 		public static Vector2 operator *(float d, Vector2 a) { return a * d; }
 		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
 		public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).sqrMagnitude < 1e-10f; }
 		public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
 		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
-		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
 		public override bool Equals(object o) { return o is Vector2 v && this == v; }
 		public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2; }
 		public override string ToString() { return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ")"; }
@@ -36,28 +30,19 @@ namespace UnityEngine
 	{
 		public float x, y, z;
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-		public Vector3(float x, float y) : this(x, y, 0) { }
 		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
 		public static Vector3 one { get { return new Vector3(1, 1, 1); } }
 		public static Vector3 up { get { return new Vector3(0, 1, 0); } }
-		public static Vector3 down { get { return new Vector3(0, -1, 0); } }
 		public static Vector3 right { get { return new Vector3(1, 0, 0); } }
-		public static Vector3 left { get { return new Vector3(-1, 0, 0); } }
 		public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
-		public static Vector3 back { get { return new Vector3(0, 0, -1); } }
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 		public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 		public void Normalize() { this = normalized; }
-		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
-		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-		public static Vector3 MoveTowards(Vector3 a, Vector3 b, float d) { Vector3 v = b - a; float m = v.magnitude; return m <= d || m == 0 ? b : a + v / m * d; }
-		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
 		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
 		public static Vector3 operator *(float d, Vector3 a) { return a * d; }
 		public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
@@ -66,12 +51,6 @@ namespace UnityEngine
 		public override bool Equals(object o) { return o is Vector3 v && this == v; }
 		public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2; }
 		public override string ToString() { return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ", " + z.ToString("F1") + ")"; }
-	}
-
-	public struct Vector4
-	{
-		public float x, y, z, w;
-		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 	}
 
 	public struct Quaternion
@@ -87,7 +66,6 @@ namespace UnityEngine
 			return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(h));
 		}
 		public static Quaternion Euler(Vector3 e) { return AngleAxis(e.y, Vector3.up) * AngleAxis(e.x, Vector3.right) * AngleAxis(e.z, Vector3.forward); }
-		public static Quaternion Euler(float x, float y, float z) { return Euler(new Vector3(x, y, z)); }
 		public Vector3 eulerAngles {
 			get {
 				float sx = 2 * (w * x - y * z);
@@ -118,37 +96,16 @@ namespace UnityEngine
 		public static Color white { get { return new Color(1, 1, 1); } }
 		public static Color black { get { return new Color(0, 0, 0); } }
 		public static Color red { get { return new Color(1, 0, 0); } }
-		public static Color green { get { return new Color(0, 1, 0); } }
-		public static Color blue { get { return new Color(0, 0, 1); } }
-		public static Color yellow { get { return new Color(1, 0.92f, 0.016f); } }
-		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
-		public static Color clear { get { return new Color(0, 0, 0, 0); } }
-		public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t); }
-		public static Color operator *(Color c, float d) { return new Color(c.r * d, c.g * d, c.b * d, c.a * d); }
 		public static bool operator ==(Color x, Color y) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
 		public static bool operator !=(Color x, Color y) { return !(x == y); }
 		public override bool Equals(object o) { return o is Color c && this == c; }
 		public override int GetHashCode() { return r.GetHashCode() ^ g.GetHashCode() << 2 ^ b.GetHashCode() >> 2 ^ a.GetHashCode() >> 1; }
 	}
 
-	public struct Color32
-	{
-		public byte r, g, b, a;
-		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-		public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
-	}
-
 	public struct Rect
 	{
 		public float x, y, width, height;
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-		public float xMin { get { return x; } }
-		public float yMin { get { return y; } }
-		public float xMax { get { return x + width; } }
-		public float yMax { get { return y + height; } }
-		public Vector2 center { get { return new Vector2(x + width / 2, y + height / 2); } }
-		public Vector2 size { get { return new Vector2(width, height); } }
-		public bool Contains(Vector2 p) { return p.x >= x && p.x < xMax && p.y >= y && p.y < yMax; }
 	}
 
 	public static class Mathf
@@ -157,31 +114,13 @@ namespace UnityEngine
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
 		public const float Epsilon = float.Epsilon;
-		public const float Infinity = float.PositiveInfinity;
 		public static float Abs(float f) { return Math.Abs(f); }
-		public static int Abs(int i) { return Math.Abs(i); }
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 		public static float Sin(float f) { return (float)Math.Sin(f); }
-		public static float Cos(float f) { return (float)Math.Cos(f); }
 		public static float Acos(float f) { return (float)Math.Acos(f); }
-		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
-		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-		public static float Min(float a, float b) { return a < b ? a : b; }
-		public static float Max(float a, float b) { return a > b ? a : b; }
-		public static int Min(int a, int b) { return a < b ? a : b; }
-		public static int Max(int a, int b) { return a > b ? a : b; }
 		public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
-		public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
 		public static float Clamp01(float v) { return Clamp(v, 0f, 1f); }
-		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-		public static float Floor(float f) { return (float)Math.Floor(f); }
-		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
-		public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
-		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
-		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
-		public static bool Approximately(float a, float b) { return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), 1.1e-44f); }
 	}
 
 	/// <summary>Random numbers; Range's int form excludes max, its float form includes it.</summary>
@@ -192,6 +131,5 @@ namespace UnityEngine
 		public static float value { get { return (float)s_Random.NextDouble(); } }
 		public static int Range(int min, int max) { return max <= min ? min : s_Random.Next(min, max); }
 		public static float Range(float min, float max) { return min + (float)s_Random.NextDouble() * (max - min); }
-		public static Vector2 insideUnitCircle { get { float a = Range(0f, 2 * Mathf.PI), r = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r); } }
 	}
 }

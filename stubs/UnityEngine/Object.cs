@@ -7,14 +7,12 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideAndDontSave = 61 }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	public class Object
 	{
 		string m_Name = "";
 		internal bool m_Destroyed;
-		public HideFlags hideFlags;
 
 		public string name {
 			get { return this is Component c && c.m_GameObject != null ? c.m_GameObject.name : m_Name; }
@@ -37,7 +35,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object o) { Destroy(o, 0f); }
 		public static void Destroy(Object o, float t) { if (o != null) Engine.ScheduleDestroy(o, t); }
-		public static void DestroyImmediate(Object o) { if (o != null) Engine.DestroyNow(o); }
 		public static void DontDestroyOnLoad(Object o)
 		{
 			GameObject go = o as GameObject ?? (o as Component)?.gameObject;
@@ -46,14 +43,6 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original) { return Clone(original, null); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object o = Clone(original, null);
-			Transform t = (o as GameObject)?.transform ?? (o as Component)?.transform;
-			if (t != null) { t.position = position; t.rotation = rotation; }
-			return o;
-		}
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent); }
 
 		static Object Clone(Object original, Transform parent)
 		{
@@ -100,21 +89,12 @@ namespace UnityEngine
 		internal GameObject m_GameObject;
 		public GameObject gameObject { get { return m_GameObject; } }
 		public Transform transform { get { return m_GameObject.transform; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		public bool CompareTag(string t) { return gameObject.CompareTag(t); }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type t) { return gameObject.GetComponent(t); }
-		public Component GetComponent(string t) { return gameObject.GetComponent(t); }
-		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
 		public void SendMessage(string m) { gameObject.SendMessage(m); }
 		public void SendMessage(string m, object v) { gameObject.SendMessage(m, v); }
-		public void SendMessage(string m, object v, SendMessageOptions o) { gameObject.SendMessage(m, v, o); }
-		public void SendMessage(string m, SendMessageOptions o) { gameObject.SendMessage(m, null, o); }
 	}
 
 	public class Behaviour : Component
@@ -139,8 +119,6 @@ namespace UnityEngine
 		internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
 		internal readonly List<KeyValuePair<string, float>> m_Invokes = new List<KeyValuePair<string, float>>();
 
-		public static void print(object o) { Debug.Log(o); }
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			Coroutine c = new Coroutine(this, routine);
@@ -151,25 +129,8 @@ namespace UnityEngine
 		public void StopAllCoroutines() { foreach (Coroutine c in m_Coroutines.ToArray()) c.Stop(); }
 
 		public void Invoke(string method, float delay) { m_Invokes.Add(new KeyValuePair<string, float>(method, Time.time + delay)); }
-		public void CancelInvoke() { m_Invokes.Clear(); }
-		public void CancelInvoke(string method) { m_Invokes.RemoveAll(i => i.Key == method); }
-		public bool IsInvoking(string method) { return m_Invokes.Exists(i => i.Key == method); }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public class RequireComponent : Attribute { public RequireComponent(Type t) { } }
-	[AttributeUsage(AttributeTargets.Field)]
-	public class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)]
-	public class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)]
-	public class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
-	[AttributeUsage(AttributeTargets.Field)]
-	public class RangeAttribute : Attribute { public RangeAttribute(float a, float b) { } }
-	[AttributeUsage(AttributeTargets.Field)]
-	public class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
-	[AttributeUsage(AttributeTargets.Class)]
-	public class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)]
-	public class AddComponentMenu : Attribute { public AddComponentMenu(string m) { } }
 }

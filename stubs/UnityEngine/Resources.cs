@@ -17,19 +17,13 @@ namespace UnityEngine
 	}
 	public class Texture : Object
 	{
-		public int width, height;
 	}
 	public class Texture2D : Texture
 	{
-		public Texture2D() { }
-		public Texture2D(int w, int h) { width = w; height = h; }
 		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
 	}
 	public class Sprite : Object
 	{
-		public Texture2D texture;
-		public Rect rect;
-		public static Sprite Create(Texture2D t, Rect r, Vector2 pivot) { return new Sprite { texture = t, rect = r }; }
 	}
 
 	/// <summary>Loads assets by path without extension. A file's extension says its type: .guiskin a
@@ -99,7 +93,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>A real HTTP request: a POST when a body is given, else a GET.</summary>
-	public class WWW : IDisposable
+	public class WWW
 	{
 		static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		readonly Task m_Task;
@@ -107,7 +101,6 @@ namespace UnityEngine
 		string m_Error;
 
 		public WWW(string url) : this(url, null, null) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
@@ -138,13 +131,11 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 		public bool isDone { get { return m_Task.IsCompleted; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 		public string error { get { return isDone ? m_Error : null; } }
 		public byte[] bytes { get { return isDone ? m_Bytes : null; } }
 		public string text { get { return isDone && m_Bytes != null ? System.Text.Encoding.UTF8.GetString(m_Bytes) : ""; } }
 		public Texture2D texture { get { Texture2D t = new Texture2D(); t.LoadImage(bytes); return t; } }
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-		public void Dispose() { }
 	}
 
 	/// <summary>An ICMP echo to an address: isDone once it answered.</summary>
@@ -158,6 +149,5 @@ namespace UnityEngine
 		}
 		public string ip { get; private set; }
 		public bool isDone { get { return m_Task.IsCompleted && !m_Task.IsFaulted && m_Task.Result.Status == System.Net.NetworkInformation.IPStatus.Success; } }
-		public int time { get { return isDone ? (int)m_Task.Result.RoundtripTime : -1; } }
 	}
 }
