@@ -17,10 +17,16 @@ namespace UnityEngine
 		public static bool QuitRequested { get; internal set; }
 		public static int FrameCount { get; private set; }
 
-		/// <summary>Runs frames until Application.Quit, or maxFrames when it is above 0; then quits.</summary>
+		/// <summary>Runs frames at the pace of the fixed time step, as a device shows them, until
+		/// Application.Quit, or maxFrames when it is above 0; then quits.</summary>
 		public static void Run(int maxFrames)
 		{
-			while (!QuitRequested && (maxFrames <= 0 || FrameCount < maxFrames)) RunFrame();
+			System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+			while (!QuitRequested && (maxFrames <= 0 || FrameCount < maxFrames)) {
+				RunFrame();
+				int ahead = (int)(Time.time * 1000 - clock.ElapsedMilliseconds);
+				if (ahead > 0) System.Threading.Thread.Sleep(ahead);
+			}
 			Quit();
 		}
 
