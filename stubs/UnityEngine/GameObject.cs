@@ -173,7 +173,7 @@ namespace UnityEngine
 				}
 			}
 			if (parent != null) copy.transform.SetParent(parent, false);
-			copy.Activate();
+			copy.RefreshActive();
 			return copy;
 		}
 
@@ -206,11 +206,6 @@ namespace UnityEngine
 				dst.transform.m_Children.Add(cc.transform);
 			}
 			return dst;
-		}
-
-		void Activate()
-		{
-			RefreshActive();
 		}
 	}
 

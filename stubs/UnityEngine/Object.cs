@@ -52,7 +52,7 @@ namespace UnityEngine
 				return copy.GetComponent(c.GetType());
 			}
 			if (original is GameObject g) return GameObject.CloneTree(g, parent);
-			Object o = (Object)original.MemberwiseClone();
+			Object o = original.ShallowCopy();
 			o.name = original.name + "(Clone)";
 			return o;
 		}
