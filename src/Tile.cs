@@ -518,15 +518,15 @@ public class Tile : MonoBehaviour
         {
             // A follow-up tile must be one of the 8 neighbours of the previous tile. It must also
             // match its type, or either tile must be a joker, or both must be in the
-            // enemy/gold/champion group. Plain goblins only chain with goblins or jokers.
+            // enemy/gold/goblin/champion group.
             if (AdjacentSquares.Contains(Battle.PrevTileNb)) 
             { 
                 ret = (m_TileType == Battle.PrevTileType || Battle.PrevTileType == ETileType.JOKER || m_TileType == ETileType.JOKER); // avec le meme type
                 if (!ret) //verification plus large
                 { 
                     // avec la catégorie gob / monstre
-                    bool myCat = (m_TileType == ETileType.ENEMY || m_TileType == ETileType.GOLD || m_TileType == ETileType.ENEMY_CHAMPION || m_TileType == ETileType.GOBLIN_CHAMPION);
-                    bool prevCat = (Battle.PrevTileType == ETileType.ENEMY || Battle.PrevTileType == ETileType.GOLD || Battle.PrevTileType == ETileType.ENEMY_CHAMPION || Battle.PrevTileType == ETileType.GOBLIN_CHAMPION);
+                    bool myCat = (m_TileType == ETileType.ENEMY || m_TileType == ETileType.GOBLIN || m_TileType == ETileType.GOLD || m_TileType == ETileType.ENEMY_CHAMPION || m_TileType == ETileType.GOBLIN_CHAMPION);
+                    bool prevCat = (Battle.PrevTileType == ETileType.ENEMY || Battle.PrevTileType == ETileType.GOBLIN || Battle.PrevTileType == ETileType.GOLD || Battle.PrevTileType == ETileType.ENEMY_CHAMPION || Battle.PrevTileType == ETileType.GOBLIN_CHAMPION);
                     ret = (myCat && prevCat);
                 }
             }

@@ -139,7 +139,7 @@ public class UIAdBanner : MonoBehaviour {
 				}
 				break;
 			case EInfo.BEST_SCORE:
-				if (lStats.BestWinStreak > 0) {
+				if (lStats.BestScore > 0) {
 					m_InfoText.text = lText.Get("best_score") + " " + lStats.BestScore.ToString();
 				} else {
 					lInfo = EInfo.NOTHING;

@@ -374,5 +374,9 @@ public class UIFriendsList : UIBasePanel
 	protected void OnFacebookInvite(IAppInviteResult result)
 	{
 		Main.UnlockScreen();
+		if (!result.Cancelled && string.IsNullOrEmpty(result.Error))
+		{
+			Singleton<Main>.Instance.Player.Stats.SentInvites++;
+		}
 	}
 }

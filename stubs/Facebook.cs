@@ -1,7 +1,7 @@
 // Stand-in for the Facebook SDK (Facebook.Unity): a sign-in stand-in, not a rebuild. Init calls
 // back initialised, GetAppLink answers with no link, login answers a token for one local user,
-// the graph API (friend list) answers empty and AppInvite answers cancelled. Every call answers
-// at once, before it returns.
+// the graph API (friend list) answers empty and AppInvite answers cancelled unless a test has
+// set InviteSent. Every call answers at once, before it returns.
 using System;
 using System.Collections.Generic;
 
@@ -80,9 +80,12 @@ namespace Facebook.Unity
 
 		public static class Mobile
 		{
+			/// <summary>The user's answer to the invite dialog: cancelled unless a test sends it.</summary>
+			public static bool InviteSent;
+
 			public static void AppInvite(Uri appLinkUrl, Uri previewImageUrl, FacebookDelegate<IAppInviteResult> callback)
 			{
-				callback(new Result { Cancelled = true });
+				callback(new Result { Cancelled = !InviteSent });
 			}
 		}
 	}

@@ -28,6 +28,10 @@ public class AdsTests : GameTest
 		main.Player.DisableAds = true;
 		Assert.True(Engine.RunUntil(() => tip.text != "", 60 * 45));
 		Assert.Matches(" [0-9]+$", tip.text);
+		// A best score shows among the tips, though the player has never won.
+		main.Player.Stats.BestScore = 420;
+		Assert.True(Engine.RunUntil(() => tip.text == "Best score: 420", 60 * 20 * 20));
+		Assert.Equal(0, main.Player.Stats.BestWinStreak);
 	}
 
 	[Fact]

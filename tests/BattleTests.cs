@@ -12,10 +12,13 @@ using Xunit;
 public abstract class BoardTest : GameTest
 {
 	protected UIBattle UI;
+	/// <summary>The material of the enemies' attack effect.</summary>
+	protected readonly Material AttackFX = new Material();
 
-	protected void StartBattle(bool _WithUI = false, SpellType _Spell = SpellType.INVALID)
+	/// <summary>Starts the game, unless _Main is the one already started, then the battle.</summary>
+	protected void StartBattle(bool _WithUI = false, SpellType _Spell = SpellType.INVALID, Main _Main = null)
 	{
-		PlayerData player = StartGame().Player;
+		PlayerData player = (_Main ?? StartGame()).Player;
 		if (_Spell != SpellType.INVALID) {
 			// Learnt, in the first slot.
 			player.SetActiveSpell(0, _Spell);
@@ -27,13 +30,15 @@ public abstract class BoardTest : GameTest
 			new GameObject("gob_norm_0" + i);
 			new GameObject("gob_champion_0" + i);
 		}
+		foreach (string n in "knight_norm mage_norm thief_norm".Split(' '))
+			Child(GameObject.Find(n), "fx_attack", typeof(MeshRenderer), typeof(UVScroll)).GetComponent<MeshRenderer>().materials = new[] { AttackFX };
 		GameObject.Find("gob_champion_01").AddComponent<MeshFilter>().mesh = new Mesh { bounds = new Bounds { size = Vector3.one } };
 		((GameObject)Resources.Load("Stat")).AddComponent<TextMesh>();
 		((GameObject)Resources.Load("PrefabTile")).AddComponent<Tile>();
 		new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
 		if (_WithUI) {
 			const string avatars = " mini_avatar_01_bg mini_avatar_02_bg mini_avatar_03_bg mini_avatar_lose mini_avatar_red";
-			UI = Build("UIBattle", "bg_down bg_down/player_level:Text Slider_mana:Slider mana_text:Text Slider_life:Slider" +
+			UI = Build("Canvas_battle_screen", "bg_down bg_down/player_level:Text Slider_mana:Slider mana_text:Text Slider_life:Slider" +
 				" life_text:Text Slider_ennemies:Slider EnemyLevel:Text EnemyLife:Text EnemyName:Text champion_lose" +
 				" friend_avatar_lose bg_champions_mini bg_champions_mini/knight bg_champions_mini/mage bg_champions_mini/thief" +
 				" bg_champions_mini/friend_avatar_01_bg bg_champions_mini/friend_avatar_02_bg bg_champions_mini/friend_avatar_03_bg" +
@@ -46,6 +51,12 @@ public abstract class BoardTest : GameTest
 				" bg_gauge:Slider exp_text:Text player_level:Text animation_lvlup ScoreTitle:Text button_menu:Text button_fight:Text" +
 				" BtVideoGold:Button BtVideoGold/Text:Text" + avatars, typeof(UIScore)).GetComponent<UIScore>();
 			UI.ScoreUI.gameObject.SetActive(false);
+			GameObject tuto = Child(UI.gameObject, "TutoPanel");
+			Child(tuto, "tuto_text tuto_objective", typeof(Text));
+			UI.TutoUI = tuto.AddComponent<UITuto>();
+			tuto.SetActive(false);
+			UI.EnemyArrows = UI.PlayerArrows = new GameObject[0];
+			UI.HelpSpells = Child(UI.gameObject, "HelpSpells");
 		}
 		new GameObject("Battle", typeof(AudioSource), typeof(Battle));
 		// The battle starts, then the tiles it made start.
@@ -109,6 +120,7 @@ public class BattleTests : BoardTest
 		StartBattle();
 		Assert.Equal(Battle.EState.READY, Battle.State);
 		Tile top = Battle.TileGrid[0];
+		SetTile(35, ETileType.ENEMY, 5, 50).Turn = 1;
 		int enemies = Battle.EnemiesGroupSize;
 
 		Tile[] chain = ChainTwoEnemies();
@@ -125,14 +137,18 @@ public class BattleTests : BoardTest
 		}
 		Assert.Equal(8, Battle.TileGrid[18].Health);
 		Assert.Equal(Singleton<Main>.Instance.Player.MaxHealth - strikes, Battle.HeartHP);
+		// The strikers' attack effect scrolls.
+		Engine.RunFrame();
+		Assert.True(AttackFX.mainTextureOffset != Vector2.zero);
 	}
 
-	/// <summary>Tile 0's neighbours are 1, 6 and 7. Goblins chain with goblins and jokers only; a
-	/// joker joins anything; enemies, gold and champions chain together.</summary>
+	/// <summary>Tile 0's neighbours are 1, 6 and 7. A joker joins anything; goblins, enemies, gold
+	/// and champions chain together; only goblins add to the attack.</summary>
 	[Theory]
 	[InlineData(ETileType.GOBLIN, ETileType.GOBLIN, 7, true, 7)]
 	[InlineData(ETileType.GOBLIN, ETileType.GOBLIN, 2, false, 3)]
-	[InlineData(ETileType.GOBLIN, ETileType.ENEMY, 6, false, 3)]
+	[InlineData(ETileType.GOBLIN, ETileType.ENEMY, 6, true, 3)]
+	[InlineData(ETileType.MANA, ETileType.GOBLIN, 6, false, 0)]
 	[InlineData(ETileType.JOKER, ETileType.ENEMY, 6, true, 0)]
 	[InlineData(ETileType.GOLD, ETileType.ENEMY, 1, true, 0)]
 	public void AChainTakesOnlyANeighbourOfAKindThatMatches(ETileType _First, ETileType _Next, int _NextId, bool _Joins, int _Attack)

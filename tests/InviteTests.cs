@@ -22,17 +22,26 @@ public class InviteTests : ServerGameTest
 		list.OnAddFriend();
 		Assert.True(list.DialogBox.activeSelf);
 		Assert.Contains("500 gold", list.m_DialogText.text);
-		// Its button refreshes the Facebook sign-in and opens the invite (the stand-in cancels it).
+		// Its button refreshes the Facebook sign-in and opens the invite, which the user cancels.
 		list.OnDialogMiddle();
 		Assert.False(list.DialogBox.activeSelf);
 		Assert.Equal(AccountManager.EState.LOGGED_IN, main.Account.State);
+		Assert.Equal(0, main.Player.Stats.SentInvites);
 
-		main.Player.Stats.SentInvites = 2;
+		// This time the invite is sent, and counted.
+		FB.Mobile.InviteSent = true;
+		try {
+			list.OnAddFriend();
+			list.OnDialogMiddle();
+		} finally {
+			FB.Mobile.InviteSent = false;
+		}
+		Assert.Equal(1, main.Player.Stats.SentInvites);
 		AddFriend(main, "1", "Ann", 3);
 		list.OnAddFriend();
 		Assert.False(list.DialogBox.activeSelf);
 		Engine.Quit();
-		Assert.Equal(2, SavedPlayer().Stats.SentInvites);
+		Assert.Equal(1, SavedPlayer().Stats.SentInvites);
 	}
 
 	[Fact]

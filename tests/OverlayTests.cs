@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -27,13 +28,23 @@ public class OverlayTests : GameTest
 		GameObject go = new GameObject("Loader");
 		go.SetActive(false);
 		AsyncLoader loader = go.AddComponent<AsyncLoader>();
-		loader.Scenes = new[] { "rooms", "rooms_ui" };
-		loader.DontLoadIfObject = new[] { "", "UIRooms" };
+		loader.Scenes = new[] { "battle_board", "battle_fx", "rooms_ui" };
+		loader.DontLoadIfObject = new[] { "", "", "UIRooms" };
 		loader.Callback = "Receiver::LoadReceiver::OnLoaded";
 		go.SetActive(true);
 
-		Engine.RunFrames(3);
-		Assert.Equal("rooms", Application.loadedLevelName);
+		// Every scene the loader asks for in one frame loads, in order; the engine logs each.
+		StringWriter log = new StringWriter();
+		TextWriter console = System.Console.Out;
+		System.Console.SetOut(log);
+		try {
+			Engine.RunFrames(3);
+		} finally {
+			System.Console.SetOut(console);
+		}
+		Assert.Matches("Level loaded: battle_board\\s+Level loaded: battle_fx", log.ToString());
+		Assert.DoesNotContain("Level loaded: rooms_ui", log.ToString());
+		Assert.Equal("battle_fx", Application.loadedLevelName);
 		Assert.Equal(1, receiver.Calls);
 		Assert.False(go.activeSelf);
 	}

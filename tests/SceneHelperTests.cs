@@ -24,7 +24,7 @@ public class SceneHelperTests : GameTest
 		return go.transform;
 	}
 
-	static Trail2D Trail(GameObject _Go, float _Duration, float _Fade)
+	internal static Trail2D Trail(GameObject _Go, float _Duration, float _Fade)
 	{
 		GameObject dot = new GameObject("dot");
 		dot.AddComponent<SpriteRenderer>();

@@ -1,10 +1,16 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class TutorialTests : GameTest
+public class TutorialTests : BoardTest
 {
+	public override void Dispose()
+	{
+		Battle.PauseEnemyTurn = false;
+		base.Dispose();
+	}
 
 	/// <summary>A new player as the character screen leaves them: tutorial started, avatar and name.</summary>
 	static Main NewPlayer()
@@ -130,5 +136,35 @@ public class TutorialTests : GameTest
 		Assert.Equal(_State, Tutorial.Instance.State);
 		Assert.Equal(_Objective, main.Player.TutorialDB.Objective);
 		Assert.Equal(_Room, rooms.CurrentRoom.Type);
+	}
+
+	[Fact]
+	public void TheFirstFightShowsAChainOfGoblinsAndEnemiesThatThePlayerCopiesAndTheTutorialGoesOn()
+	{
+		Main main = NewPlayer();
+		main.Player.TutorialDB.State = TutorialData.ETutorialState.START_FIGHT;
+		main = Restart();
+		Application.LoadLevel("battle_loader");
+		GameObject go = new GameObject("TutorialTrail");
+		SceneHelperTests.Trail(go, 0, 0.1f);
+		TutorialShowTrail trail = go.AddComponent<TutorialShowTrail>();
+		StartBattle(true, _Main: main);
+		Tutorial tutorial = Tutorial.Instance;
+
+		// The enemy, then the chain, each until the player touches the panel.
+		for (int i = 0; i < 2; i++) {
+			Assert.True(UI.TutoUI.IsOpened());
+			UI.TutoUI.OnTouchPanel();
+			Engine.RunFrame();
+		}
+		Assert.Equal(TutorialData.ETutorialState.CHAIN_ATTACK_1, tutorial.State);
+		Assert.Equal(new[] { 7, 13, 20, 21, 22, 23, 29 }, trail.ShownChain.Select(t => t.TileId));
+		foreach (Tile tile in trail.ShownChain) {
+			Assert.True(tile.Click());
+		}
+		// Released as BoardInput does: a chain as long as the shown one is resolved.
+		Assert.Equal(trail.ShownChain.Count, Battle.ClickedTiles.Count);
+		Battle.ResolveChain(true);
+		Assert.True(Engine.RunUntil(() => tutorial.State == TutorialData.ETutorialState.SHOW_ENEMY_TURN, 120));
 	}
 }

@@ -15,13 +15,12 @@ namespace UnityEngine
 	public static class Application
 	{
 		static readonly List<string> s_Levels = new List<string>();
-		static string s_Pending;
-		static bool s_PendingAdditive;
-		static AsyncOperation s_PendingOp;
+		/// <summary>The levels requested during this frame, in order.</summary>
+		static readonly List<(string name, bool additive, AsyncOperation op)> s_Pending = new List<(string, bool, AsyncOperation)>();
 
 		public static string loadedLevelName { get; private set; } = "";
 		public static int loadedLevel { get; private set; } = -1;
-		public static bool isLoadingLevel { get { return s_Pending != null; } }
+		public static bool isLoadingLevel { get { return s_Pending.Count > 0; } }
 		public static bool isEditor { get { return false; } }
 		public static string version { get { return "1.0"; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
@@ -45,38 +44,38 @@ namespace UnityEngine
 
 		public static void LoadLevel(string name) { Request(name, false); }
 		public static void LoadLevelAdditive(string name) { Request(name, true); }
-		public static AsyncOperation LoadLevelAdditiveAsync(string name) { Request(name, true); return s_PendingOp; }
+		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Request(name, true); }
 
-		static void Request(string name, bool additive)
+		static AsyncOperation Request(string name, bool additive)
 		{
-			s_Pending = name;
-			s_PendingAdditive = additive;
-			s_PendingOp = new AsyncOperation();
+			AsyncOperation op = new AsyncOperation();
+			s_Pending.Add((name, additive, op));
 			if (!Engine.InFrame) EndOfFrame();
+			return op;
 		}
 
-		/// <summary>A requested level takes effect at the end of the frame: unless additive, every
-		/// root not kept by DontDestroyOnLoad is destroyed.</summary>
+		/// <summary>The levels requested take effect at the end of the frame, in order: unless
+		/// additive, every root not kept by DontDestroyOnLoad is destroyed.</summary>
 		internal static void EndOfFrame()
 		{
-			if (s_Pending == null) return;
-			string name = s_Pending;
-			if (!s_PendingAdditive) {
-				foreach (GameObject go in Engine.Objects.ToArray()) {
-					if (go.transform.parent == null && !go.m_Kept) Engine.DestroyNow(go);
+			foreach (var (name, additive, op) in s_Pending.ToArray()) {
+				if (!additive) {
+					foreach (GameObject go in Engine.Objects.ToArray()) {
+						if (go.transform.parent == null && !go.m_Kept) Engine.DestroyNow(go);
+					}
 				}
+				if (!s_Levels.Contains(name)) s_Levels.Add(name);
+				loadedLevelName = name;
+				loadedLevel = s_Levels.IndexOf(name);
+				op.isDone = true;
+				Debug.Log("Level loaded: " + name);
 			}
-			if (!s_Levels.Contains(name)) s_Levels.Add(name);
-			loadedLevelName = name;
-			loadedLevel = s_Levels.IndexOf(name);
-			s_Pending = null;
-			s_PendingOp.isDone = true;
-			Debug.Log("Level loaded: " + name);
+			s_Pending.Clear();
 		}
 
 		internal static void Reset()
 		{
-			s_Pending = null;
+			s_Pending.Clear();
 			loadedLevelName = "";
 			loadedLevel = -1;
 			internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;

@@ -32,6 +32,7 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Shader shader;
+		public Vector2 mainTextureOffset;
 		public void SetColor(string name, Color c) { }
 	}
 	public struct Bounds { public Vector3 size; }
