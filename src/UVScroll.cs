@@ -8,12 +8,18 @@ public class UVScroll : MonoBehaviour
 	public bool Running;
 	public Vector2 Speed = new Vector2(0.0f, 1.0f); // texture sizes per second
 
+	private Renderer m_Renderer;
+
+	void Start()
+	{
+		m_Renderer = GetComponent<Renderer>();
+	}
+
 	void Update()
 	{
-		Renderer lRenderer = GetComponent<Renderer>();
-		if (Running && lRenderer != null && lRenderer.materials.Length > 0)
+		if (Running && m_Renderer != null && m_Renderer.materials.Length > 0)
 		{
-			lRenderer.materials[0].mainTextureOffset += Speed * Time.deltaTime;
+			m_Renderer.materials[0].mainTextureOffset += Speed * Time.deltaTime;
 		}
 	}
 }

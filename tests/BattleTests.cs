@@ -51,10 +51,7 @@ public abstract class BoardTest : GameTest
 				" bg_gauge:Slider exp_text:Text player_level:Text animation_lvlup ScoreTitle:Text button_menu:Text button_fight:Text" +
 				" BtVideoGold:Button BtVideoGold/Text:Text" + avatars, typeof(UIScore)).GetComponent<UIScore>();
 			UI.ScoreUI.gameObject.SetActive(false);
-			GameObject tuto = Child(UI.gameObject, "TutoPanel");
-			Child(tuto, "tuto_text tuto_objective", typeof(Text));
-			UI.TutoUI = tuto.AddComponent<UITuto>();
-			tuto.SetActive(false);
+			UI.TutoUI = TutoPanel(UI.gameObject);
 			UI.EnemyArrows = UI.PlayerArrows = new GameObject[0];
 			UI.HelpSpells = Child(UI.gameObject, "HelpSpells");
 		}

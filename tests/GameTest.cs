@@ -61,6 +61,16 @@ public abstract class GameTest : IDisposable
 		return go;
 	}
 
+	/// <summary>The tutorial panel a UI canvas holds, hidden until opened.</summary>
+	protected static UITuto TutoPanel(GameObject _Canvas)
+	{
+		GameObject tuto = Child(_Canvas, "TutoPanel");
+		Child(tuto, "tuto_text tuto_objective", typeof(UnityEngine.UI.Text));
+		UITuto panel = tuto.AddComponent<UITuto>();
+		tuto.SetActive(false);
+		return panel;
+	}
+
 	public virtual void Dispose()
 	{
 		Engine.Reset();

@@ -45,11 +45,7 @@ public class TutorialTests : BoardTest
 		Child(help, "Panel_name", typeof(Text));
 		Child(help, "Panel_text", typeof(Text));
 		rooms.HelpPanel = help.AddComponent<UIHelpPanel>();
-		GameObject tuto = Child(canvas, "TutoPanel");
-		Child(tuto, "tuto_text", typeof(Text));
-		Child(tuto, "tuto_objective", typeof(Text));
-		rooms.TutoPanel = tuto.AddComponent<UITuto>();
-		tuto.SetActive(false);
+		rooms.TutoPanel = TutoPanel(canvas);
 		GameObject rater = Child(canvas, "Rater", typeof(Animator));
 		foreach (string name in new[] { "rater_text", "rater_yes", "rater_no", "rater_later" }) {
 			Child(rater, name, typeof(Text));

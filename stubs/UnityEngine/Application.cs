@@ -16,7 +16,7 @@ namespace UnityEngine
 	{
 		static readonly List<string> s_Levels = new List<string>();
 		/// <summary>The levels requested during this frame, in order.</summary>
-		static readonly List<(string name, bool additive, AsyncOperation op)> s_Pending = new List<(string, bool, AsyncOperation)>();
+		static readonly Queue<(string name, bool additive, AsyncOperation op)> s_Pending = new Queue<(string, bool, AsyncOperation)>();
 
 		public static string loadedLevelName { get; private set; } = "";
 		public static int loadedLevel { get; private set; } = -1;
@@ -49,7 +49,7 @@ namespace UnityEngine
 		static AsyncOperation Request(string name, bool additive)
 		{
 			AsyncOperation op = new AsyncOperation();
-			s_Pending.Add((name, additive, op));
+			s_Pending.Enqueue((name, additive, op));
 			if (!Engine.InFrame) EndOfFrame();
 			return op;
 		}
@@ -58,7 +58,8 @@ namespace UnityEngine
 		/// additive, every root not kept by DontDestroyOnLoad is destroyed.</summary>
 		internal static void EndOfFrame()
 		{
-			foreach (var (name, additive, op) in s_Pending.ToArray()) {
+			while (s_Pending.Count > 0) {
+				var (name, additive, op) = s_Pending.Dequeue();
 				if (!additive) {
 					foreach (GameObject go in Engine.Objects.ToArray()) {
 						if (go.transform.parent == null && !go.m_Kept) Engine.DestroyNow(go);
@@ -70,7 +71,6 @@ namespace UnityEngine
 				op.isDone = true;
 				Debug.Log("Level loaded: " + name);
 			}
-			s_Pending.Clear();
 		}
 
 		internal static void Reset()
