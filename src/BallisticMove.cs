@@ -102,7 +102,7 @@ public class BallisticMove : MonoBehaviour
         // Sideways axis in the XY plane: direction (1,0,0) gives (0,1,0).
         m_Left.x = -m_Direction.y;
         m_Left.y = m_Direction.x;
-        m_Left.z = -m_Direction.z;
+        m_Left.z = 0.0f;
 
         // Bulge is half the distance scaled by the min/max factors: distance 10, Min 0, Max 1
         // gives 0 to 5.

@@ -155,12 +155,17 @@ public class Battle : MonoBehaviour
 
     void Update()
     {
-        // Retries a Start that returned early because Main was not ready.
+        // Retries a Start that returned early because Main was not ready. Until it is, nothing
+        // below runs: the music reads Main's player.
         if (m_State == EState.INVALID)
         {
             if (Singleton<Main>.Instance.IsReady())
             {
                 Start();
+            }
+            else
+            {
+                return;
             }
         }
 

@@ -168,6 +168,11 @@ public class BoardInput : MonoBehaviour
                                     // 1; later tiles pass m_Positions.Count.
                                     LinesTrail.Move(new Vector2(sPos2.x, Screen.height - sPos2.y), 1);
                                 }
+                                else
+                                {
+                                    // A refused tile starts no chain, so later moves build none.
+                                    m_CurrentTileObject = null;
+                                }
                             }
                         }
                     }

@@ -25,9 +25,9 @@ public class CreatureLayout : MonoBehaviour
 
         string[] names = System.Enum.GetNames(typeof(EPart));
 
-        // Inactive children are not returned. Each component is listed on its own, so a child
-        // carrying several components is counted and stored once per component.
-        Component[] components = gameObject.GetComponentsInChildren(typeof(Component));
+        // Inactive children are not returned. Every object has one Transform, so each child is
+        // counted and stored once.
+        Component[] components = gameObject.GetComponentsInChildren(typeof(Transform));
 
         foreach (EPart part in System.Enum.GetValues(typeof(EPart)))
         {

@@ -69,6 +69,8 @@ public class FxSinTrail : MonoBehaviour
             m_Amplitude = 0.0f;
         }
 
+        // Go may come before Start, right after the component is added.
+        m_Trail = gameObject.GetComponent<Trail2D>();
         m_Trail.On();
     }
 }

@@ -29,8 +29,8 @@ public class OverTimeEffect : MonoBehaviour {
 			Tile Hit = gameObject.GetComponent<Tile>();
 			if( Hit != null )
 			{
-				// Positive damage stops at 0 and queues a dead tile in ClickedTiles only once.
-				// Negative damage is applied unclamped.
+				// Positive damage stops at 0, leaves a dead tile at 0, and queues it in ClickedTiles
+				// only once. Negative damage is applied unclamped.
 				if( Damage > 0  && Hit.Health > 0)
 				{
 					Hit.Health -= Damage;
@@ -44,7 +44,7 @@ public class OverTimeEffect : MonoBehaviour {
 						}
 					}
 				}
-				else
+				else if( Damage < 0 )
 				{
 					Hit.Health -= Damage;
 				}

@@ -63,8 +63,8 @@ public class SpellSummon : SpellData
       return false;
     }
 
-    // At most 3 * nb_creatures random picks are made. Champion tiles are skipped but still count,
-    // so fewer tiles than requested may be chosen. A value below 1 picks nothing and the cast
+    // At most 3 * nb_creatures random picks are made. Champion tiles and tiles already picked are
+    // skipped but still count, so fewer tiles than requested may be chosen. A value below 1 picks nothing and the cast
     // fails.
     int nb_creatures = (int)GetParamValue(1);
 
@@ -74,9 +74,9 @@ public class SpellSummon : SpellData
       int id_case = UnityEngine.Random.Range(0, Battle.TileGrid.Count);
       Tile temp_tile = Battle.TileGrid[id_case];
 
-      if(temp_tile.GetTileType() == ETileType.ENEMY_CHAMPION || temp_tile.GetTileType() == ETileType.GOBLIN_CHAMPION)
+      if(temp_tile.GetTileType() == ETileType.ENEMY_CHAMPION || temp_tile.GetTileType() == ETileType.GOBLIN_CHAMPION || m_InvokedTiles.Contains(temp_tile))
       {
-        // Champ is already here
+        // Champ is already here, or is summoned by this cast
         continue;
       }
 

@@ -127,6 +127,7 @@ public class Tile : MonoBehaviour
     public int DownRight { get { return Battle.GetTileId(Line + 1, Column + 1); } }
     protected float MoveAccel = 30.0f; // vitesse au carre
     protected float MoveSpeed = 3.0f; // vitesse au depart
+    protected float m_Speed; // speed of the current fall
     protected float MoveMaxSpeed = 20.0f; // vitesse maximale
     protected float m_Timer = 0.0f;
 
@@ -144,11 +145,11 @@ public class Tile : MonoBehaviour
             m_Timer -= Time.deltaTime;
             if (m_Timer <= 0)
             {
-                // Speed starts at MoveSpeed and grows by MoveAccel per second up to MoveMaxSpeed.
-                // It is not reset here, so a later move starts from the speed this one reached.
-                MoveSpeed = MoveSpeed + MoveAccel * Time.deltaTime;
-                if (MoveSpeed > MoveMaxSpeed) { MoveSpeed = MoveMaxSpeed; } // vitesse maximale
-                float dx = MoveSpeed * Time.deltaTime;
+                // Speed starts at MoveSpeed on each fall (MoveDown) and grows by MoveAccel per
+                // second up to MoveMaxSpeed.
+                m_Speed = m_Speed + MoveAccel * Time.deltaTime;
+                if (m_Speed > MoveMaxSpeed) { m_Speed = MoveMaxSpeed; } // vitesse maximale
+                float dx = m_Speed * Time.deltaTime;
                 // The last step is clamped to the distance left, so the tile lands exactly. The
                 // grid slot and name are only updated on arrival, so the tile keeps its old TileId
                 // while it falls.
@@ -497,11 +498,14 @@ public class Tile : MonoBehaviour
             MeshRenderer meshRenderer = _Object.GetComponent<MeshRenderer>();
             if (meshRenderer != null)
             {
-                for (int i = 0; i < meshRenderer.materials.Length; i++)
+                // The renderer hands out a copy of its array, so the clones are set back on it.
+                Material[] materials = meshRenderer.materials;
+                for (int i = 0; i < materials.Length; i++)
                 {
-                    Material srcMat = meshRenderer.materials[i];
-                    meshRenderer.materials[i] = Instantiate(srcMat) as Material;
+                    Material srcMat = materials[i];
+                    materials[i] = Instantiate(srcMat) as Material;
                 }
+                meshRenderer.materials = materials;
             }
         }
     }
@@ -640,6 +644,7 @@ public class Tile : MonoBehaviour
         {
             m_MoveLines = _Moves;
             MoveDistance = Battle.TileDist.y * _Moves;
+            m_Speed = MoveSpeed;
             State = EState.MOVING;
             // _Predecessors sets the stagger. With 3 predecessors, the fall starts 0.09s later.
             m_Timer = (float)_Predecessors * MOVE_DELAY; // delai d'attente
@@ -672,7 +677,7 @@ public class Tile : MonoBehaviour
                             for (int i = 0; i < meshRenderer.materials.Length; i++)
                             {
                                 meshRenderer.materials[i].shader = s;
-                                meshRenderer.materials[i].SetColor("Emission", new Color(1, 1, 1, 1));
+                                meshRenderer.materials[i].SetColor("_Emissive", new Color(1, 1, 1, 1));
                             }
                         }
                         else

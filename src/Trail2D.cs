@@ -35,7 +35,8 @@ public class Trail2D : MonoBehaviour
 		public float Scale = 1.0f;
 	}
 	
-	protected List<TrailData> m_Data;
+	// Made here too, so On and Off work before Start, as a trail started right after it is added.
+	protected List<TrailData> m_Data = new List<TrailData>();
 	protected Vector2 m_LastSpawn;
 	protected EState m_State = EState.STOPPED;
 	protected GameObject m_Current;
@@ -92,9 +93,9 @@ public class Trail2D : MonoBehaviour
 				{
 					m_Data.RemoveAt(killItems[i]);
 				}
-				// Once every item has expired, the trail stops itself, which IsAlive reports as
-				// false.
-				if (countAlive == 0)
+				// Once every item of a finishing trail has expired, the trail stops itself, which
+				// IsAlive reports as false. A running trail stays on while its finger rests.
+				if (countAlive == 0 && m_State == EState.FINISHING)
 					Off(true);
 			}
 			if (ItemFade > 0)
@@ -110,7 +111,8 @@ public class Trail2D : MonoBehaviour
 							float alpha = ((duration - m_Data[i].Timer) / ItemFade);
 							if (alpha < 0) alpha = 0;
 							if (alpha > 1) alpha = 1;
-							if(ItemTexture != null)
+							// Spawn makes sprite items first, so a sprite is faded as one.
+							if(ItemTexture != null && ItemSprite == null)
 							{
 								m_Data[i].Item.GetComponent<GUITexture>().color = new Color(ItemColor.r, ItemColor.g, ItemColor.b, ItemColor.a * alpha);
 							}
@@ -160,6 +162,11 @@ public class Trail2D : MonoBehaviour
 	public bool IsAlive()
 	{
 		return(m_State != EState.STOPPED);
+	}
+
+	public bool IsFinishing()
+	{
+		return(m_State == EState.FINISHING);
 	}
 	
 	public void Move(Vector2 _Position, int _MoveId = -1)

@@ -46,9 +46,9 @@ public class Trail2DInput : MonoBehaviour
          // y 100 becomes 980.
          screenPosition.y = UnityEngine.Screen.height - screenPosition.y;
 
-         // Only starts a new trail when none is alive, so a second touch-begin moves the existing
-         // trail instead of restarting it.
-         if(!Trail.IsAlive())
+         // Starts a new trail when none is alive or the last one is fading out, so a second
+         // touch-begin moves a running trail instead of restarting it.
+         if(!Trail.IsAlive() || Trail.IsFinishing())
          {
             Trail.On();
          }

@@ -727,9 +727,11 @@ public class Tutorial : MonoBehaviour
             // no objective
         }
 
-        // State notification
-        if ((int)m_State >= (int)TutorialData.ETutorialState.HEART &&
-            (int)m_State <= (int)TutorialData.ETutorialState.LAIR)
+        // State notification: the rooms' steps, and building the lair after the first fight
+        if (((int)m_State >= (int)TutorialData.ETutorialState.HEART &&
+            (int)m_State <= (int)TutorialData.ETutorialState.LAIR) ||
+            m_State == TutorialData.ETutorialState.BUILD_LAIR ||
+            m_State == TutorialData.ETutorialState.FINISH_ROOMS_INTRO)
         {
             msg = text.GetTagged("tuto_" + m_State.ToString().ToLower());
         }

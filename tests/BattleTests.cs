@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using GamesTools;
 using UnityEngine;
 using UnityEngine.UI;
@@ -137,6 +138,19 @@ public class BattleTests : BoardTest
 		// The strikers' attack effect scrolls.
 		Engine.RunFrame();
 		Assert.True(AttackFX.mainTextureOffset != Vector2.zero);
+	}
+
+	[Fact]
+	public void ABattleSceneStartedBeforeMainIsReadyWaitsForItWithoutAnError()
+	{
+		// As at launch: no battle has run yet.
+		typeof(Battle).GetField("m_State", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Battle.EState.INVALID);
+		string log = Logged(() => {
+			new GameObject("Battle", typeof(AudioSource), typeof(Battle));
+			Engine.RunFrame();
+		});
+		Assert.Equal(Battle.EState.INVALID, Battle.State);
+		Assert.DoesNotContain("Exception", log);
 	}
 
 	/// <summary>Tile 0's neighbours are 1, 6 and 7. A joker joins anything; goblins, enemies, gold

@@ -71,6 +71,21 @@ public abstract class GameTest : IDisposable
 		return panel;
 	}
 
+	/// <summary>What the console shows while _Act runs: the engine logs there, and logs an
+	/// exception a script throws.</summary>
+	protected static string Logged(Action _Act)
+	{
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try {
+			_Act();
+		} finally {
+			Console.SetOut(console);
+		}
+		return log.ToString();
+	}
+
 	public virtual void Dispose()
 	{
 		Engine.Reset();

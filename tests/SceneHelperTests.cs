@@ -8,13 +8,6 @@ using Xunit;
 
 public class SceneHelperTests : GameTest
 {
-	// A scene script that starts an FX in its Update, as a spawner does.
-	public class Spawner : MonoBehaviour
-	{
-		public Action Act;
-		void Update() { if (Act != null) Act(); Act = null; }
-	}
-
 	// The scene's main camera: trail items are laid under it.
 	static Transform MainCamera()
 	{
@@ -73,7 +66,8 @@ public class SceneHelperTests : GameTest
 		Main main = StartGame();
 		Transform cam = MainCamera();
 		GameObject go = new GameObject("trail");
-		go.AddComponent<Trail2DInput>().Trail = Trail(go, 0, 0.2f);
+		Trail2D trail = Trail(go, 0, 0.2f);
+		go.AddComponent<Trail2DInput>().Trail = trail;
 		Engine.RunFrame();
 
 		TouchManager touch = main.GetComponent<TouchManager>();
@@ -85,23 +79,39 @@ public class SceneHelperTests : GameTest
 		Assert.Equal(5, cam.childCount);
 
 		touch.Feed(new Vector2(200, 600), false);
+		// A new stroke while the last one fades out draws its own trail, kept while it is held.
+		touch.Feed(new Vector2(100, 600), true);
+		touch.Feed(new Vector2(200, 600), true);
+		Engine.RunFrames(20);
+		Assert.Equal(5, cam.childCount);
+		touch.Feed(new Vector2(200, 600), false);
 		Assert.True(Engine.RunUntil(() => cam.childCount == 0, 20));
+
+		// Items that live half a second go while the finger rests; its next move draws again.
+		trail.ItemDuration = 0.5f;
+		touch.Feed(new Vector2(100, 600), true);
+		Engine.RunFrames(60);
+		Assert.Equal(0, cam.childCount);
+		touch.Feed(new Vector2(200, 600), true);
+		Assert.Equal(4, cam.childCount);
 	}
 
 	[Fact]
 	public void SinTrailRunsToItsDestinationThenRemovesItself()
 	{
 		Transform cam = MainCamera();
-		Spawner spawner = new GameObject("spawner").AddComponent<Spawner>();
 		GameObject go = new GameObject("fx");
 		FxSinTrail fx = go.AddComponent<FxSinTrail>();
 		fx.m_AmplitudeMax = 0;
-		// Before the trail's, whose Update stops a trail that holds no item.
-		Trail(go, 1, 0);
-		// Go comes after the FX's Start and before its first Update, which ends a run with no path.
-		spawner.Act = () => fx.Go(new Vector2(0, 0), new Vector2(300, 0));
+		Trail2D trail = Trail(go, 1, 0);
+		// Started as a spawner starts it: right after it is added, before its Start has run.
+		fx.Go(new Vector2(0, 0), new Vector2(300, 0));
+		Assert.DoesNotContain("Exception", Logged(() => Engine.RunFrame()));
 		Assert.True(Engine.RunUntil(() => fx == null, 20));
 		Assert.InRange(cam.childCount, 12, 14);
+		// Its items go after a second; the trail is still on, as nothing told it to finish.
+		Assert.True(Engine.RunUntil(() => cam.childCount == 0, 70));
+		Assert.True(trail.IsAlive());
 	}
 
 	[Fact]

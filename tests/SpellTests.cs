@@ -69,6 +69,25 @@ public class SpellTests : BoardTest
 	}
 
 	[Fact]
+	public void SummonPutsEachCreatureOnATileOfItsOwn()
+	{
+		SpellData spell = StartWithSpell(SpellType.SUMMON);
+		spell.Level = 5; // three creatures
+		for (int i = 0; i < Battle.BoardNbLines * Battle.BoardNbColumns; i++) {
+			SetTile(i, ETileType.ENEMY_CHAMPION, 1, 1);
+		}
+		// Seed 6's picks land on tile 30 first and fourth; every other tile holds a champion.
+		Transform free = SetTile(30, ETileType.GOBLIN, 1, 1).transform;
+		int children = free.childCount;
+		UnityEngine.Random.InitState(6);
+
+		UI.OnSpellButton(0);
+
+		Assert.Equal(Battle.EState.SPELL, Battle.State);
+		Assert.Equal(children + 1, free.childCount);
+	}
+
+	[Fact]
 	public void ASpellDearerThanTheManaLeftIsNotCast()
 	{
 		SpellData spell = StartWithSpell(SpellType.FIREBALL);

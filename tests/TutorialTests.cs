@@ -102,19 +102,30 @@ public class TutorialTests : BoardTest
 	}
 
 	[Fact]
-	public void AfterTheFirstFightTheLairArrowShowsAndBuildingTheLairGoesOn()
+	public void AfterTheFirstFightThePanelAsksToBuildTheLairThenWaitsForTheLastMessage()
 	{
 		Main main = NewPlayer();
 		main.Player.TutorialDB.State = TutorialData.ETutorialState.DONE_FIRST_FIGHT;
 		UIRooms rooms = LoadRooms();
 		Assert.Equal(TutorialData.ETutorialState.BUILD_LAIR, Tutorial.Instance.State);
+		Assert.Equal("You won your first fight!", TutoText(rooms));
+		Engine.RunFrames(400);
+		Assert.False(rooms.UpgradeArrow.activeSelf);
+		rooms.TutoPanel.OnTouchPanel();
 		Engine.RunFrames(400);
 		Assert.True(rooms.UpgradeArrow.activeSelf);
+		Assert.Equal("Build the lair", rooms.TutoPanel.transform.Find("tuto_objective").GetComponent<Text>().text);
 
 		rooms.OnUpgradeRoom();
 		Engine.RunFrames(2);
 		Assert.Equal(1, main.Player.GetRoomData(RoomType.LAIR).m_Level);
 		Assert.Equal(1700, main.Player.WeakMoney);
+		// The last room step waits for its message to be read.
+		Assert.Equal(TutorialData.ETutorialState.FINISH_ROOMS_INTRO, Tutorial.Instance.State);
+		Assert.Equal("Your dungeon is ready.", TutoText(rooms));
+		rooms.TutoPanel.OnTouchPanel();
+		rooms.TutoPanel.OnTouchPanel();
+		Engine.RunFrame();
 		Assert.Equal(TutorialData.ETutorialState.SECOND_FIGHT, Tutorial.Instance.State);
 	}
 
