@@ -105,8 +105,16 @@ public class AvatarPicture : MonoBehaviour
         WWW www = new WWW(friend.PictureURL);
         yield return www;
 
-        // Caching the texture on the friend lets later refreshes skip the download.
-        friend.Picture = www.texture;
+        // Caching the texture on the friend lets later refreshes skip the download. A failed
+        // download keeps no texture, and the next refresh of this friend tries again.
+        if (string.IsNullOrEmpty(www.error))
+        {
+            friend.Picture = www.texture;
+        }
+        else if (friend == m_FBFriend)
+        {
+            m_CurrentFBFriend = string.Empty;
+        }
 
         ActivatePicture();
     }

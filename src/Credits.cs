@@ -166,6 +166,7 @@ public class Credits : MonoBehaviour
         if (Application.isEditor)
         {
             // Resize fonts dynamically to emulate builds
+            m_FontScreenScale = Screen.height / 700.0f;
             for (int i = 0; i < m_Lines.Length; ++i)
             {
                 if (m_Lines[i] != null)
@@ -225,14 +226,25 @@ public class Credits : MonoBehaviour
         }
     }
 
+    // Shows the lines again when the credits restart
+    void OnEnable()
+    {
+        if (m_Root != null)
+        {
+            m_Root.SetActive(true);
+        }
+    }
+
     // Reset
     void OnDisable()
     {
         // Reset Position
         if (m_Root != null)
         {
-            // Re-enabling the component restarts the credits from the beginning.
+            // Re-enabling the component restarts the credits from the beginning. The lines sit
+            // under their own root, so they are hidden with the credits.
             m_Root.transform.localPosition = new Vector3(0, 0, 0);
+            m_Root.SetActive(false);
 
             // Reset to start
             m_Position = m_Height;

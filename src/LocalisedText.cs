@@ -270,9 +270,8 @@ public class LocalisedText
         int index = value.IndexOf('{');
         while (index >= 0)
         {
-            // This is the first '}' in the whole string. It is -1 when there is none, which also
-            // throws.
-            int nextIndex = value.IndexOf('}');
+            // This is the first '}' after the '{'. It is -1 when there is none, which throws.
+            int nextIndex = value.IndexOf('}', index);
             if (nextIndex < index)
             {
                 throw new System.Exception("Missing end of tag");

@@ -497,7 +497,7 @@ public class PlayerData : SaveCheck
         {
             // The direct cast needs a boxed long. Anything else throws, which LoadFromString
             // catches and returns as a failed load.
-            Experience = (long)temp;
+            m_Experience = (long)temp;
         }
 
         if (_Data.TryGetValue("weak", out temp))
@@ -778,8 +778,9 @@ public class PlayerData : SaveCheck
 
             return success;
         }
-        catch(Exception)
+        catch(Exception e)
         {
+            Debug.LogError("Saved game not loaded: " + e.Message);
             return false;
         }
     }

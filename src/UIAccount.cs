@@ -73,9 +73,12 @@ public class UIAccount : UIBasePanel {
 			}
 		}
 		if (lAccountM.State == AccountManager.EState.ERROR && m_State != EState.ERROR) {
-			// A user cancel is silently reset without showing the error text.
+			// A user cancel is silently reset without showing the error text, back to the sign-in
+			// choices.
 			if (lAccountM.Error != AccountManager.EError.USER_CANCELLED) {
 				ChangeState(EState.ERROR);
+			} else {
+				ChangeState(EState.NO_ACCOUNT);
 			}
 			lAccountM.Reset();
 		}

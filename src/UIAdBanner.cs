@@ -62,8 +62,8 @@ public class UIAdBanner : MonoBehaviour {
 	}
 
 	private void Start () {
-		m_Ready = true;
 		m_DisplayingAd = ! Singleton<Main>.Instance.Player.DisableAds;
+		m_Ready = true;
 		Debug.Log(_TAG + "Display Ads is " + (m_DisplayingAd ? "ON" : "OFF"));
 		CreateBanner();
 		m_InfoText = UnityTools.FindChildComponentdByName<Text>(gameObject, "nopub_info");
@@ -73,10 +73,10 @@ public class UIAdBanner : MonoBehaviour {
 	}
 
 	private void Update () {
-		// If Start never completed (Main not yet available), initialisation is retried each frame
+		// If Start never completed (Main not yet ready), initialisation is retried each frame
 		// until it is.
 		if (!m_Ready) {
-			if (Singleton<Main>.Instance != null) {
+			if (Singleton<Main>.Instance != null && Singleton<Main>.Instance.IsReady()) {
 				Start();
 			}
 		}

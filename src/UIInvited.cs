@@ -142,6 +142,11 @@ public class UIInvited : MonoBehaviour {
 					m_Description.text += LocalisedText.Instance.GetTagged("received_fbinvite_gold", new string[] { "value", 500.ToString() });
 					m_State = EState.DONE;
 					account.Reset();
+					// The gold the message tells of, granted as a failed login grants it.
+					if(false == Singleton<Main>.Instance.Player.Invited) {
+						Singleton<Main>.Instance.Player.StrongMoney	+= 500;
+						Singleton<Main>.Instance.Player.Invited		= true;
+					}
 				}
 				break;
 			}

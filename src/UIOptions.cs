@@ -137,8 +137,8 @@ public class UIOptions : UIBasePanel
 		}
 		body += "\n";
 		// Subject and body are URL-escaped because the mailto link cannot hold raw spaces or line
-		// breaks.
-		string url = "mailto:customersupport@zenlara.example?subject=" + WWW.EscapeURL("Dungeon Fever") + "&body=" + WWW.EscapeURL(body);
+		// breaks; a space becomes %20, as mail clients read it.
+		string url = "mailto:customersupport@zenlara.example?subject=" + System.Uri.EscapeDataString("Dungeon Fever") + "&body=" + System.Uri.EscapeDataString(body);
 		Debug.Log(url);
 		Application.OpenURL(url);
 	}

@@ -395,6 +395,7 @@ public class UIRooms : MonoBehaviour
 		if (CurrentRoom.CanUpgrade())
 		{
 			int money = CurrentRoom.GetUpgradePrice();
+			int level = CurrentRoom.m_Level;
 			if (Main.Instance.Player.UseMoney(money))
 			{
 				UpdateUI();
@@ -419,9 +420,8 @@ public class UIRooms : MonoBehaviour
 					UpgradeHandler(null);
 				}
 
-				// This reads the level before the fx callback has added to it. That holds only in
-				// the fx path; without fx, the level was already raised just above.
-				if (CurrentRoom.m_Level == 0)
+				// The level from before the upgrade: without fx, it was already raised just above.
+				if (level == 0)
 				{
 					SFXBank.PlaySFX("SFXBuild",0.0f);
 				}

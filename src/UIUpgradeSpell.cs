@@ -323,9 +323,9 @@ public class UIUpgradeSpell : MonoBehaviour
 			Main.LockScreen();
 			Singleton<Main>.Instance.SimpleDialog.Handler += OnResetDialog;
 			Singleton<Main>.Instance.SimpleDialog.Text = Singleton<Main>.Instance.Text.GetTagged("unlock_spells_reset_confirm", "value", Singleton<Main>.Instance.Player.GetSpellResetCost().ToString());
-			// Yes/No is offered only when money strictly exceeds the cost; an OK-only dialog
-			// cannot return YES, so nothing is reset.
-			Singleton<Main>.Instance.SimpleDialog.ButtonType = (Singleton<Main>.Instance.Player.Money > Singleton<Main>.Instance.Player.GetSpellResetCost()) ? UISimpleDialog.EButtons.YES_NO : UISimpleDialog.EButtons.OK;
+			// Yes/No is offered only when money covers the cost; an OK-only dialog cannot return
+			// YES, so nothing is reset.
+			Singleton<Main>.Instance.SimpleDialog.ButtonType = (Singleton<Main>.Instance.Player.Money >= Singleton<Main>.Instance.Player.GetSpellResetCost()) ? UISimpleDialog.EButtons.YES_NO : UISimpleDialog.EButtons.OK;
 			Singleton<Main>.Instance.SimpleDialog.Show();
 		}
 	}
@@ -365,8 +365,9 @@ public class UIUpgradeSpell : MonoBehaviour
 				Singleton<Main>.Instance.Player.SetActiveSpell(i, SpellType.INVALID);
 			}
 
-			// Restore editing spells
+			// Restore editing spells, and show them
 			RestoreSpells();
+			UpdateUI();
 		}
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Facebook SDK (Facebook.Unity): a sign-in stand-in, not a rebuild. Init calls
-// back initialised, GetAppLink answers with no link, login answers a token for one local user,
-// the graph API (friend list) answers empty and AppInvite answers cancelled unless a test has
+// back initialised, GetAppLink answers with no link, login answers a token for one local user
+// unless a test has set LoginCancelled, the graph API (friend list) answers empty and AppInvite answers cancelled unless a test has
 // set InviteSent. Every call answers at once, before it returns.
 using System;
 using System.Collections.Generic;
@@ -67,10 +67,13 @@ namespace Facebook.Unity
 			callback(new Result());
 		}
 
+		/// <summary>The user's answer to the sign-in dialog: signed in unless a test cancels it.</summary>
+		public static bool LoginCancelled;
+
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
-			AccessToken.LogIn();
-			callback(new Result());
+			if (!LoginCancelled) AccessToken.LogIn();
+			callback(new Result { Cancelled = LoginCancelled });
 		}
 
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)

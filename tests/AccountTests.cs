@@ -104,6 +104,22 @@ public class AccountTests : ServerGameTest
 		Assert.Equal(_Method, Server.AuthMethod);
 	}
 
+	[Fact]
+	public void ACancelledSignInShowsTheSignInChoicesAgain()
+	{
+		Main main = StartOnServer();
+		UIAccount panel = OpenPanel();
+		Facebook.Unity.FB.LoginCancelled = true;
+		try {
+			panel.OnLoginAccount();
+			Engine.RunFrame();
+		} finally {
+			Facebook.Unity.FB.LoginCancelled = false;
+		}
+		Assert.True(panel.PanelNoAccount.activeSelf);
+		Assert.Equal(AState.NOT_READY, main.Account.State);
+	}
+
 	[Theory]
 	[InlineData(0, true)]
 	[InlineData(7200, false)]

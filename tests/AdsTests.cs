@@ -35,6 +35,24 @@ public class AdsTests : GameTest
 	}
 
 	[Fact]
+	public void ABannerThatStartsBeforeMainShowsItsTipsOnceMainIsReady()
+	{
+		StartGame().Player.DisableAds = true;
+		Engine.Quit();
+		Engine.Reset();
+		Singleton<Main>.applicationIsQuitting = false;
+		// A scene holding the banner beside the start object, whose Start comes later.
+		Application.LoadLevel("main_menu");
+		Engine.RunFrame();
+		GameObject banner = new GameObject("banner");
+		Text tip = Child(banner, "nopub_info", typeof(Text)).GetComponent<Text>();
+		banner.AddComponent<UIAdBanner>();
+		new GameObject("Init").AddComponent<Init>();
+		UnityEngine.Random.InitState(1);
+		Assert.True(Engine.RunUntil(() => tip.text != "", 60 * 15));
+	}
+
+	[Fact]
 	public void NoRewardedVideoIsReadySoDoubleGoldStaysHiddenAndOnlyAFinishedVideoPays()
 	{
 		Main main = StartGame();

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using GamesTools;
 using UnityEngine;
 using UnityEngine.UI;
@@ -21,6 +22,20 @@ public class FriendsTests : ServerGameTest
 		Assert.Equal(_LastPage, UnityTools.FindChildComponentdByName<Text>(list.gameObject, "friends_nbpages").text);
 		Assert.Equal(_OnLastPage, list.GetComponentsInChildren<UIFriend>().Length);
 		Assert.Equal(_FirstOnLastPage, UnityTools.FindChildComponentdByName<Text>(list.gameObject, "friend_name").text);
+	}
+
+	[Fact]
+	public void AFriendPictureThatFailsToDownloadIsNotKept()
+	{
+		StartGame();
+		RawImage image = new GameObject("picture").AddComponent<RawImage>();
+		Texture blank = image.texture = new Texture2D();
+		AccountManager.FBFriend friend = new AccountManager.FBFriend { Id = "1", PictureURL = "http://127.0.0.1:1/picture.png" };
+		image.gameObject.AddComponent<AvatarPicture>().FBFriend = friend;
+		// Nothing listens there, so the download fails at once.
+		Engine.RunUntil(() => { Thread.Sleep(1); return friend.Picture != null; }, 300);
+		Assert.Null(friend.Picture);
+		Assert.Same(blank, image.texture);
 	}
 
 	[Fact]

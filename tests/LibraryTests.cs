@@ -214,6 +214,9 @@ public class LibraryTests : GameTest
 		Assert.Equal(0, player.GetSpellData(SpellType.CURSE).Level);
 		Assert.Equal(SpellType.INVALID, player.GetActiveSpell(0));
 		Assert.Equal(SpellType.INVALID, player.GetActiveSpell(1));
+		// The open panel shows the points given back and the spells to learn again.
+		Assert.Equal("Skill points: 4", Find("spells_upgrade", "text_skillpoints").text);
+		Assert.Equal("Learn: 1", Find("spells_upgrade", "upgrade_cost").text);
 	}
 
 	[Fact]

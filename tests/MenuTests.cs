@@ -93,7 +93,8 @@ public class MenuTests : GameTest
 		Engine.RunFrame();
 		Assert.False(menu.MenuCanvas.activeSelf);
 		Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
-		GUIText[] lines = GameObject.Find("CreditsRoot").GetComponentsInChildren<GUIText>();
+		GameObject root = GameObject.Find("CreditsRoot");
+		GUIText[] lines = root.GetComponentsInChildren<GUIText>();
 		Assert.Equal(new[] { "Credits", "Game", "The game team", "Thanks", "Everyone who played" }, lines.Select(l => l.text));
 		// The key that opened them is ignored for a moment.
 		Input.SetKey(KeyCode.Space, true);
@@ -104,6 +105,13 @@ public class MenuTests : GameTest
 		Assert.False(menu.GameCredits.gameObject.activeSelf);
 		Assert.True(menu.MenuCanvas.activeSelf);
 		Assert.Equal(SleepTimeout.SystemSetting, Screen.sleepTimeout);
+		// Their lines go with them, come back with them, and go again once they have run through.
+		Assert.False(root.activeSelf);
+		menu.MenuCanvas.GetComponent<UIMainMenu>().OnCredits();
+		Engine.RunFrame();
+		Assert.True(root.activeSelf);
+		Assert.True(Engine.RunUntil(() => !menu.GameCredits.gameObject.activeSelf, 60 * 30));
+		Assert.False(root.activeSelf);
 	}
 
 	[Fact]
