@@ -64,8 +64,8 @@ public class SpellSummon : SpellData
     }
 
     // At most 3 * nb_creatures random picks are made. Champion tiles and tiles already picked are
-    // skipped but still count, so fewer tiles than requested may be chosen. A value below 1 picks nothing and the cast
-    // fails.
+    // skipped but still count, so fewer tiles than requested may be chosen. A value below 1 picks
+    // nothing and the cast fails.
     int nb_creatures = (int)GetParamValue(1);
 
     // Find a free tile

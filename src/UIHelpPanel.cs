@@ -28,7 +28,8 @@ public class UIHelpPanel : MonoBehaviour
         if (m_Timer > 0.0f)
         {
             m_Timer -= Time.deltaTime;
-            // Once the close animation has played, the panel is put away, unless it was opened again.
+            // Once the close animation has played, the panel is put away, unless it was opened
+            // again.
             if (m_Timer <= 0.0f && m_Animator.GetBool("isHidden"))
             {
                 gameObject.SetActive(false);

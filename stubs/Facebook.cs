@@ -1,7 +1,8 @@
 // Stand-in for the Facebook SDK (Facebook.Unity): a sign-in stand-in, not a rebuild. Init calls
 // back initialised, GetAppLink answers with no link, login answers a token for one local user
-// unless a test has set LoginCancelled, the graph API (friend list) answers empty and AppInvite answers cancelled unless a test has
-// set InviteSent. Every call answers at once, before it returns.
+// unless a test has set LoginCancelled, the graph API (friend list) answers empty and AppInvite
+// answers cancelled unless a test has set InviteSent. Every call answers at once, before it
+// returns.
 using System;
 using System.Collections.Generic;
 
