@@ -314,13 +314,6 @@ public class BoardInput : MonoBehaviour
                     }
                 }
 
-                // Turns the trail back on if it died while the finger rested.
-                if (!TouchTrail.IsAlive())
-                {
-                    TouchTrail.On();
-                }
-
-
                 if (m_WrongWay)
                 {
                     TouchTrail.ItemColor = m_WrongWayColor;

@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -34,16 +33,9 @@ public class OverlayTests : GameTest
 		go.SetActive(true);
 
 		// Every scene the loader asks for in one frame loads, in order; the engine logs each.
-		StringWriter log = new StringWriter();
-		TextWriter console = System.Console.Out;
-		System.Console.SetOut(log);
-		try {
-			Engine.RunFrames(3);
-		} finally {
-			System.Console.SetOut(console);
-		}
-		Assert.Matches("Level loaded: battle_board\\s+Level loaded: battle_fx", log.ToString());
-		Assert.DoesNotContain("Level loaded: rooms_ui", log.ToString());
+		string log = Logged(() => Engine.RunFrames(3));
+		Assert.Matches("Level loaded: battle_board\\s+Level loaded: battle_fx", log);
+		Assert.DoesNotContain("Level loaded: rooms_ui", log);
 		Assert.Equal("battle_fx", Application.loadedLevelName);
 		Assert.Equal(1, receiver.Calls);
 		Assert.False(go.activeSelf);
