@@ -238,8 +238,8 @@ public class Battle : MonoBehaviour
             ///////////////////////////////////////////////[ MOVING TILES
             case EState.MOVING:
                 {
-                    // areMoving stays true only when no listed tile is still in the MOVING state.
-                    bool areMoving = true;
+                    // allSettled stays true only when no listed tile is still in the MOVING state.
+                    bool allSettled = true;
                     foreach (GameObject obj in m_MovingTiles)
                     {
                         // Not sure why there might be a null in there, but just in case
@@ -249,7 +249,7 @@ public class Battle : MonoBehaviour
 
                             if (cTile != null && cTile.State == Tile.EState.MOVING)
                             {
-                                areMoving = false;
+                                allSettled = false;
                                 break;
                             }
                         }
@@ -258,7 +258,7 @@ public class Battle : MonoBehaviour
                     // While PauseEnemyTurn is set, the board never settles back to READY.
                     if (!PauseEnemyTurn)
                     {
-                        if (areMoving)
+                        if (allSettled)
                         {
                             // Update stuff when the board is not moving anymore
                             foreach (Tile cTile in TileGrid)
@@ -477,11 +477,11 @@ public class Battle : MonoBehaviour
     {
         // These counts only affect player resources and score once the whole chain has been
         // walked.
-        int heartHPLost  = 0;
+        int crystalsCollected = 0;
         int manaGained   = 0;
-        int enemiesHp    = 0;
-        int goldCollected = 0;
         int enemiesKilled = 0;
+        int goldCollected = 0;
+        int scoreGained = 0;
 
         m_State = EState.RESOLVING;
         m_Timer = 0;
@@ -539,8 +539,8 @@ public class Battle : MonoBehaviour
                 case ETileType.ENEMY:
                 case ETileType.ENEMY_CHAMPION:
                         // adding level to enemies strength
-                        int HpGained = (cTile.Strength + cTile.Health) * EnemyLevel;
-                        // HpGained uses the health before this hit. Example: strength 3, health 5
+                        int killScore = (cTile.Strength + cTile.Health) * EnemyLevel;
+                        // killScore uses the health before this hit. Example: strength 3, health 5
                         // and enemy level 2 give 16 score if the enemy dies.
                         cTile.Health -= CurrentAttackValue;
 
@@ -553,10 +553,9 @@ public class Battle : MonoBehaviour
                             }
                             cTile.Disapear = true;
                             m_TilesToDestroy.Add(gameTile);
-                            enemiesKilled += HpGained;
-                            // enemiesHp counts enemies killed. It drives the group size and the
-                            // champion countdown.
-                            ++enemiesHp;
+                            scoreGained += killScore;
+                            // enemiesKilled drives the group size and the champion countdown.
+                            ++enemiesKilled;
                         }
                         else
                         {
@@ -581,7 +580,7 @@ public class Battle : MonoBehaviour
                         
                         // Each crystal heals 5% of max health, truncated. Example: 3 crystals with
                         // a max of 200 heal 30, and 1 crystal with a max of 50 heals 2.
-                        heartHPLost++;
+                        crystalsCollected++;
 
                         m_TilesToDestroy.Add(gameTile);
                         cTile.Disapear = true;
@@ -643,14 +642,14 @@ public class Battle : MonoBehaviour
             SFXBank.PlaySFX("SFXGetMana", 0.1f + UnityEngine.Random.Range(0, 0.1f));
         }
 
-        HeartHP += (int)(heartHPLost * (float)Singleton<Main>.Instance.Player.MaxHealth * 0.05);
+        HeartHP += (int)(crystalsCollected * (float)Singleton<Main>.Instance.Player.MaxHealth * 0.05);
 
         if (HeartHP > Singleton<Main>.Instance.Player.MaxHealth)
         {
             HeartHP = Singleton<Main>.Instance.Player.MaxHealth;
         }
 
-        if (heartHPLost > 0)
+        if (crystalsCollected > 0)
         {
             SFXBank.PlaySFX("SFXGetLife", 0.1f + UnityEngine.Random.Range(0, 0.1f));
         }
@@ -661,13 +660,13 @@ public class Battle : MonoBehaviour
             SFXBank.PlaySFX("SFXGetGold", 0.1f + UnityEngine.Random.Range(0, 0.1f));
         }
 
-        Score += enemiesKilled;
-        EnemiesGroupSize -= enemiesHp;
+        Score += scoreGained;
+        EnemiesGroupSize -= enemiesKilled;
 
         // Champion countdown by kills. When it runs out with more than 2 enemies left, a champion
         // is armed. Example: 50 / 3 = 16 more kills until the next one, with any overshoot carried
         // over.
-        NextEnemyChampion -= enemiesHp;
+        NextEnemyChampion -= enemiesKilled;
 
         if (NextEnemyChampion <= 0 && EnemiesGroupSize > 2)
         {
@@ -675,7 +674,7 @@ public class Battle : MonoBehaviour
             NextEnemyChampion += EnemiesStartingSize / EnemiesTierRange;
         }
 
-        if (enemiesKilled > 0)
+        if (scoreGained > 0)
         {
             SFXBank.PlaySFX("SFXDamageEnemy", 0.1f + UnityEngine.Random.Range(0, 0.1f));
         }
@@ -748,13 +747,13 @@ public class Battle : MonoBehaviour
     public static void CancelChain()
     {
         // Reset tiles that were clicked
-        int index = BoardNbLines * BoardNbLines * 2;
+        int passesLeft = BoardNbLines * BoardNbLines * 2;
         // The loop always unclicks ClickedTiles[0], so it only advances if Unclick shrinks the
         // list. The counter caps it at 72 passes on a 6×6 board, and the list is cleared
         // afterwards either way.
-        while (ClickedTiles.Count > 0 && index > 0)
+        while (ClickedTiles.Count > 0 && passesLeft > 0)
         {
-            --index;
+            --passesLeft;
             TileGrid[ClickedTiles[0]].Unclick();
         }
 
@@ -784,7 +783,7 @@ public class Battle : MonoBehaviour
         // number of cleared tiles they pass.
         Tile actualTile = TileGrid[_id];
         int movesDown = 1;
-        int index = 0;
+        int predecessors = 0;
         while ( actualTile.UpperCenter != -1 )
         {
             actualTile = TileGrid[actualTile.UpperCenter];
@@ -794,8 +793,8 @@ public class Battle : MonoBehaviour
             }
             else
             {
-                actualTile.MoveDown(movesDown, index);
-                ++index;
+                actualTile.MoveDown(movesDown, predecessors);
+                ++predecessors;
                 // A tile can be reached again from another call, so duplicates are skipped.
                 if (!m_MovingTiles.Contains(actualTile.gameObject))
                 {

@@ -155,18 +155,18 @@ public class BoardInput : MonoBehaviour
                             {
                                 if (m_CurrentTile.Click())
                                 {
-                                    Vector3 pos2 = m_CurrentTileObject.transform.position;
+                                    Vector3 chainPos = m_CurrentTileObject.transform.position;
                                     // Chain points sit 1.1 tile heights above the tile's position.
-                                    pos2.y += TilesFactory.TileSize.y * 1.1f;
-                                    m_Positions.Add(pos2);
+                                    chainPos.y += TilesFactory.TileSize.y * 1.1f;
+                                    m_Positions.Add(chainPos);
                                     TouchTrail.On();
-                                    Vector3 sPos2 = m_Camera.WorldToScreenPoint(pos2);
+                                    Vector3 chainScreenPos = m_Camera.WorldToScreenPoint(chainPos);
 
-                                    TouchTrail.Move(new Vector2(sPos2.x, Screen.height - sPos2.y), -1);
+                                    TouchTrail.Move(new Vector2(chainScreenPos.x, Screen.height - chainScreenPos.y), -1);
                                     LinesTrail.On();
                                     // The line trail index is the point count after the add, here
                                     // 1; later tiles pass m_Positions.Count.
-                                    LinesTrail.Move(new Vector2(sPos2.x, Screen.height - sPos2.y), 1);
+                                    LinesTrail.Move(new Vector2(chainScreenPos.x, Screen.height - chainScreenPos.y), 1);
                                 }
                                 else
                                 {
@@ -258,11 +258,11 @@ public class BoardInput : MonoBehaviour
                                     // drag continues with the wrong-way colour.
                                     if (newTile.Click())
                                     {
-                                        Vector3 pos2 = newObj.transform.position;
-                                        pos2.y += TilesFactory.TileSize.y * 1.1f;
-                                        m_Positions.Add(pos2);
-                                        Vector3 sPos2 = m_Camera.WorldToScreenPoint(pos2);
-                                        LinesTrail.Move(new Vector2(sPos2.x, Screen.height - sPos2.y), m_Positions.Count);
+                                        Vector3 chainPos = newObj.transform.position;
+                                        chainPos.y += TilesFactory.TileSize.y * 1.1f;
+                                        m_Positions.Add(chainPos);
+                                        Vector3 chainScreenPos = m_Camera.WorldToScreenPoint(chainPos);
+                                        LinesTrail.Move(new Vector2(chainScreenPos.x, Screen.height - chainScreenPos.y), m_Positions.Count);
 
                                         m_CurrentTileObject = newObj;
                                         m_WrongWay = false;
@@ -295,12 +295,12 @@ public class BoardInput : MonoBehaviour
                                                 if (m_Positions.Count > 1)
                                                 {
                                                     m_Positions.RemoveAt(m_Positions.Count - 1);
-                                                    Vector3 p9 = (Vector3)m_Positions[m_Positions.Count-1];
-                                                    Vector3 sp9 = m_Camera.WorldToScreenPoint(p9);
-                                                    Vector2 v9 = new Vector2(sp9.x, Screen.height - sp9.y);
+                                                    Vector3 lastPos = (Vector3)m_Positions[m_Positions.Count-1];
+                                                    Vector3 lastScreenPos = m_Camera.WorldToScreenPoint(lastPos);
+                                                    Vector2 lastGuiPos = new Vector2(lastScreenPos.x, Screen.height - lastScreenPos.y);
                                                     // The index passed is the point count before the
                                                     // removal, matching the Move call that added it.
-                                                    LinesTrail.Unmove(v9, m_Positions.Count + 1);
+                                                    LinesTrail.Unmove(lastGuiPos, m_Positions.Count + 1);
                                                 }
                                                 m_CurrentTileObject = newObj;
                                                 m_WrongWay = false;

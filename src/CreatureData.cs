@@ -90,9 +90,9 @@ public class CreatureData : SaveCheck
             if (m_Database.ContainsKey("spell_uid"))
             {
                 string s = Convert.ToString(m_Database["spell_uid"]);
-                // Only the first ten SpellType values are matched, case-insensitively. With no
+                // Every SpellType value is matched, case-insensitively. With no
                 // match the spell stays INVALID at level 0.
-                for (int i = 0; i < 10; i++)
+                for (int i = 0; i < (int)SpellType.COUNT; i++)
                 {
                     if (s.ToUpper() == ((SpellType)i).ToString().ToUpper())
                     {

@@ -75,19 +75,19 @@ public class Credits : MonoBehaviour
         for (int i = 0; i < lines.Length; ++i)
         {
             // Find Style
-            string obj = lines[i].Trim();
+            string lineText = lines[i].Trim();
             LineType type = LineType.DEFAULT;
 
             // Check formatting
-            int pos = obj.IndexOf(']');
+            int pos = lineText.IndexOf(']');
             // A leading tag such as "[title1]Credits" gives style "TITLE1" and text "Credits". The
             // tag name needs at least two characters.
             if (pos > 2)
             {
-                string style = obj.Substring(1, pos - 1 ).ToUpper();
+                string style = lineText.Substring(1, pos - 1 ).ToUpper();
                 pos++;
 
-                obj = obj.Remove(0, pos );
+                lineText = lineText.Remove(0, pos );
 
                 int j = 0;
                 for( ; j < (int)LineType.COUNT; j++ )
@@ -108,11 +108,11 @@ public class Credits : MonoBehaviour
             }
 
             // Check for an empty line.
-            if (obj.Length < 1)
+            if (lineText.Length < 1)
             {
                 // A blank line becomes a single space so it still measures one line height. That
                 // keeps the gap, and the object is destroyed below.
-                obj = " ";
+                lineText = " ";
             }
 
             // Create a new object
@@ -132,7 +132,7 @@ public class Credits : MonoBehaviour
             }
 
             // Set line text
-            text.text = obj;
+            text.text = lineText;
 
             text.fontSize = (int)((float)Styles[(int)type].Size * m_FontScreenScale) + 1;  // Font size needs tweaking to look how we want
             text.color = Styles[(int)type].Color;
@@ -145,7 +145,7 @@ public class Credits : MonoBehaviour
             // m_Height ends as the negative total height of all lines, in pixels.
             m_Height -= h;
             
-            if (obj != " ")
+            if (lineText != " ")
             {
                 m_Lines[i] = line;
             }

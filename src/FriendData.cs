@@ -11,7 +11,7 @@ public class FriendData : SaveCheck
     private string m_UserId = string.Empty;
     private string m_FacebookId = string.Empty;
     private string m_Nickname = string.Empty;
-    private EAvatar m_Avatar = 0;
+    private EAvatar m_Avatar = EAvatar.INVALID;
     private int m_Level = 0;
     private string m_TauntFromPlayer = string.Empty;
     private string m_TauntToPlayer = string.Empty;
@@ -55,7 +55,7 @@ public class FriendData : SaveCheck
     {
        TimeSpan elaspedTime = DateTime.Now - m_LastSync;
        if (elaspedTime.TotalMinutes < 2) return false;
-       if (m_Avatar == 0) return true;
+       if (m_Avatar == EAvatar.INVALID) return true;
        if (elaspedTime.TotalHours > 1) return true;
        return false;
     }

@@ -9,8 +9,7 @@ public class GameIntro : MonoBehaviour
 
     void Start()
     {
-        Main _Main = Singleton<Main>.Instance;
-        _Main.Start();
+        Singleton<Main>.Instance.Start();
 
         EAvatar avatar = Singleton<Main>.Instance.Player.Avatar;
 
@@ -53,9 +52,8 @@ public class GameIntro : MonoBehaviour
 
         if (m_UIIntro.activeSelf)
         {
-            UIIntro _UIIntro = m_UIIntro.GetComponent<UIIntro>();
             // Leaves the scene only after UIIntro reports it has finished.
-            if (_UIIntro.IsDone())
+            if (m_UIIntro.GetComponent<UIIntro>().IsDone())
             {
                 m_UIIntro.SetActive(false);
                 Application.LoadLevel("rooms_loader");

@@ -146,15 +146,15 @@ public class GameServerRequest : MonoBehaviour
 		if (m_Parameters != null)
 		{
 			
-			Dictionary<string, string> m_Headers = new Dictionary<string, string>();
+			Dictionary<string, string> headers = new Dictionary<string, string>();
 			if (string.IsNullOrEmpty(m_Language) == false)
 			{
 				// Language
-				m_Headers.Add("Accept-Language", m_Language);
+				headers.Add("Accept-Language", m_Language);
 			}
 			
 			// Content-Type
-			m_Headers.Add("Content-Type", "application/json");
+			headers.Add("Content-Type", "application/json");
 			
 			string json = MiniJSON.Json.Serialize(m_Parameters);
 			
@@ -162,7 +162,7 @@ public class GameServerRequest : MonoBehaviour
 			
 			// When parameters are present the request is a POST with a UTF-8 JSON body. Otherwise
 			// it is a plain GET.
-			m_Request = new WWW(m_URL, Encoding.UTF8.GetBytes(json), m_Headers);
+			m_Request = new WWW(m_URL, Encoding.UTF8.GetBytes(json), headers);
 		}
 		else
 		{

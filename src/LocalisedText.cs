@@ -56,8 +56,8 @@ public class LocalisedText
             foreach (TextAsset textAsset in allTextAssets)
             {
                 //now load file as JSON file
-                JSONObject JSONObject = JSONObject.Create(textAsset.text, -2, false, false);
-                Dictionary<string, string> dictionnary = JSONObject.ToDictionary();
+                JSONObject json = JSONObject.Create(textAsset.text, -2, false, false);
+                Dictionary<string, string> dictionnary = json.ToDictionary();
 
                 // Keys are load order, so the SortedList keeps assets in the order LoadAll
                 // returned them, and SelectNextLanguage cycles in that order.
@@ -278,8 +278,8 @@ public class LocalisedText
             }
             string tag = value.Substring(index, nextIndex - index + 1);
             // Braces are dropped and spaces trimmed, so "{ name }" looks up "name".
-            string tag2 = tag.Substring(1, tag.Length - 2).Trim();
-            string replace = GetTag(tag2);
+            string tagName = tag.Substring(1, tag.Length - 2).Trim();
+            string replace = GetTag(tagName);
             if (replace.Length > 0)
             {
                 // Replace swaps every copy of this placeholder. For example, "Hi {name}" with

@@ -133,16 +133,16 @@ public class Main: Singleton<Main> {
 			Debug.Log("[DeepLink] ResultDictionary has " + _Result.ResultDictionary.Count + " keys");
 			bool isInvite = false;
 			IDictionary<string, object> dictionary = null;
-			object nObj;
-			if (_Result.ResultDictionary.TryGetValue("extras", out nObj)) {
-				if (nObj.GetType() == typeof(string)) {
-					string extras = (string)nObj;
+			object extrasValue;
+			if (_Result.ResultDictionary.TryGetValue("extras", out extrasValue)) {
+				if (extrasValue.GetType() == typeof(string)) {
+					string extras = (string)extrasValue;
 					Debug.Log("[DeepLink] extras string=" + extras);
 					if (extras.Contains("fb_app_id")) {
 						isInvite = true;
 					}
-				} else if (nObj is IDictionary<string, object>) {
-					dictionary = (IDictionary<string, object>)nObj;
+				} else if (extrasValue is IDictionary<string, object>) {
+					dictionary = (IDictionary<string, object>)extrasValue;
 					Debug.Log("[DeepLink] extras dict has " + dictionary.Count + " keys");
 					if (dictionary.ContainsKey("fb_app_id")) {
 						isInvite = true;

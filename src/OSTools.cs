@@ -21,11 +21,11 @@ public class OSTools : Singleton<OSTools>
                 CurrentContext = Player.GetStatic<AndroidJavaObject>("currentActivity");
             }
 
-            using (AndroidJavaClass Instance = new AndroidJavaClass("com.zenlara.unityostools.OSTools"))
+            using (AndroidJavaClass OSToolsClass = new AndroidJavaClass("com.zenlara.unityostools.OSTools"))
             {
-                if (Instance != null)
+                if (OSToolsClass != null)
                 {
-                    OSToolsInstance = Instance.CallStatic<AndroidJavaObject>("Instance");
+                    OSToolsInstance = OSToolsClass.CallStatic<AndroidJavaObject>("Instance");
                     OSToolsInstance.Call("Initialize", CurrentContext);            
                 }
             }

@@ -51,11 +51,11 @@ public class OverTimeEffect : MonoBehaviour {
 			}
 			if( FXOnApply != null )
 			{
-				GameObject FX2 = GameObject.Instantiate(FXOnApply);
-				FX2.transform.parent = gameObject.transform;
-				FX2.transform.localPosition = new Vector3(0,TilesFactory.TileSize.y,0);
-				FX2.SetActive(true);
-				Destroy(FX2, 2.0f);
+				GameObject ApplyFX = GameObject.Instantiate(FXOnApply);
+				ApplyFX.transform.parent = gameObject.transform;
+				ApplyFX.transform.localPosition = new Vector3(0,TilesFactory.TileSize.y,0);
+				ApplyFX.SetActive(true);
+				Destroy(ApplyFX, 2.0f);
 			}
 		}
 		

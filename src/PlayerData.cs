@@ -182,10 +182,10 @@ public class PlayerData : SaveCheck
             // Consume strong money first
             if (StrongMoney > 0)
             {
-                int missing = StrongMoney;
+                int strongPart = StrongMoney;
                 StrongMoney = 0;
                 // Only the amount left after emptying strong money is taken from weak money.
-                _Value -= missing;
+                _Value -= strongPart;
             }
 
             WeakMoney -= _Value;
@@ -210,9 +210,9 @@ public class PlayerData : SaveCheck
         get
         {
             float currentValue = m_Rooms[(int)RoomType.HEART].GetParamValue(1);
-            int percentageOfLife = (Level - 1) * LEVEL_HEALTH;
+            int levelHealth = (Level - 1) * LEVEL_HEALTH;
 
-            return (int)(currentValue + BASE_HEALTH) + percentageOfLife;
+            return (int)(currentValue + BASE_HEALTH) + levelHealth;
         }
     }
 
@@ -225,9 +225,9 @@ public class PlayerData : SaveCheck
         get
         {
             float currentValue = m_Rooms[(int)RoomType.LIBRARY].GetParamValue(1);
-            int percentageOfMana = (int)((Level - 1) * LEVEL_MANA);
+            int levelMana = (int)((Level - 1) * LEVEL_MANA);
 
-            return (int)(currentValue + BASE_MANA) + percentageOfMana;
+            return (int)(currentValue + BASE_MANA) + levelMana;
         }
     }
 
@@ -307,9 +307,7 @@ public class PlayerData : SaveCheck
         set
         {
             int totalSP = (Level - 1) + Level / 3; // Level - 1 + 1 every 3 level
-            int deciSP = totalSP - value;
-
-            m_UsedSkillPoints = deciSP;
+            m_UsedSkillPoints = totalSP - value;
             Changed();
         }
     }
@@ -643,9 +641,7 @@ public class PlayerData : SaveCheck
             basicData[FRIENDS_CHUNK] = friends;
         }
 
-        string source = Json.Serialize(basicData);
-
-        return source;
+        return Json.Serialize(basicData);
     }
 
     public void Load()

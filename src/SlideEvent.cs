@@ -117,8 +117,7 @@ public class SlideEvent : MonoBehaviour {
 				// Scale slide from [0,screenWidth]x[0,screenHeight] to [0,1]x[0,1]
 				Slide.x /= Screen.width;
 				Slide.y /= Screen.height;
-				float d = (Slide.magnitude);
-				if( SlideDone != null && d > MinDist )
+				if( SlideDone != null && Slide.magnitude > MinDist )
 				{
 					if(SlideDone != null)
 						SlideDone(this,Slide);

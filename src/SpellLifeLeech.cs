@@ -142,12 +142,12 @@ public class SpellLifeLeech : SpellData
     // stays in the list and may be hit again. The loop ends early once no targets are left.
     for(int k = 0;k < nb_leech && free_tiles.Count > 0;k++)
     {
-      int num = UnityEngine.Random.Range(0, free_tiles.Count);
-      GameObject case_temp = (GameObject)free_tiles[num];
+      int index = UnityEngine.Random.Range(0, free_tiles.Count);
+      GameObject case_temp = (GameObject)free_tiles[index];
       Tile tile = case_temp.GetComponent("Tile") as Tile;
       if(tile.Health <= 0)
       {
-        free_tiles.RemoveAt(num);
+        free_tiles.RemoveAt(index);
 
         continue;
       }
@@ -167,7 +167,7 @@ public class SpellLifeLeech : SpellData
 
         // Kill enemy
         Battle.ClickedTiles.Add(tile.TileId);
-        free_tiles.RemoveAt(num);
+        free_tiles.RemoveAt(index);
       }
 
       // Spawn fx

@@ -122,12 +122,12 @@ public class SpellLifeSacrifice : SpellData
     // tile can be drained again.
     for(int k = 0;k < nb_leech && free_tiles.Count > 0;k++)
     {
-      int num = UnityEngine.Random.Range(0, free_tiles.Count);
-      GameObject case_temp = (GameObject)free_tiles[num];
+      int index = UnityEngine.Random.Range(0, free_tiles.Count);
+      GameObject case_temp = (GameObject)free_tiles[index];
       Tile tile = case_temp.GetComponent("Tile") as Tile;
       if(tile.Health <= 0)
       {
-        free_tiles.RemoveAt(num);
+        free_tiles.RemoveAt(index);
 
         continue;
       }
@@ -145,7 +145,7 @@ public class SpellLifeSacrifice : SpellData
 
         // Kill enemy
         Battle.ClickedTiles.Add(tile.TileId);
-        free_tiles.RemoveAt(num);
+        free_tiles.RemoveAt(index);
       }
 
       // Spawn fx

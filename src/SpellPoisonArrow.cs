@@ -136,10 +136,10 @@ public class SpellPoisonArrow : SpellData
 
     for(int k = 0;k < nb_fireball && free_tiles.Count > 0;k++)
     {
-      int num = UnityEngine.Random.Range(0, free_tiles.Count);
-      GameObject case_temp = (GameObject)free_tiles[num];
+      int index = UnityEngine.Random.Range(0, free_tiles.Count);
+      GameObject case_temp = (GameObject)free_tiles[index];
       // The tile is removed at once, so it gets at most one fireball per cast.
-      free_tiles.RemoveAt(num);
+      free_tiles.RemoveAt(index);
 
       // A tile that already carries this spell's smoke child is skipped, but the skip still uses
       // up an attempt. This stops poison from stacking.

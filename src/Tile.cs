@@ -340,11 +340,11 @@ public class Tile : MonoBehaviour
                     }
 
                     // Weighted pick. Squaring the range then taking the square root favours higher
-                    // indices. With 4 unlocked creatures, random1 is in 0..15 and its root is
+                    // indices. With 4 unlocked creatures, roll is in 0..15 and its root is
                     // 0..3, and index 3 takes 7 of the 16 values. The root can't reach Count, so
                     // the check below never fires.
-                    int random1 = UnityEngine.Random.Range(0, (nbUnlockedCreatures * nbUnlockedCreatures));
-                    IdGoblin = (int)Mathf.Sqrt(random1);
+                    int roll = UnityEngine.Random.Range(0, (nbUnlockedCreatures * nbUnlockedCreatures));
+                    IdGoblin = (int)Mathf.Sqrt(roll);
                     if (IdGoblin == Battle.UnlockedCreatures.Count)
                         IdGoblin--;
                 }

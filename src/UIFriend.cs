@@ -138,7 +138,7 @@ public class UIFriend : MonoBehaviour
 		}
 		else
 		{
-			m_UIList.ShowDialog(LocalisedText.Instance.GetTagged("taunt_desc", "value", 100.ToString()), OnTauntDialogHandler, false, true, m_Taunt.text, LocalisedText.Instance.Get("taunt_hint"));
+			m_UIList.ShowDialog(LocalisedText.Instance.GetTagged("taunt_desc", "value", FriendData.TAUNT_LEN.ToString()), OnTauntDialogHandler, false, true, m_Taunt.text, LocalisedText.Instance.Get("taunt_hint"));
 		}
 	}
 	

@@ -54,8 +54,8 @@ public class UIFriendsList : UIBasePanel
 
             // The scene's PanelFriend is slot 0 and serves as the template for the others. Its
             // height sets the vertical spacing.
-            RectTransform transform = PanelFriend.GetComponent<RectTransform>();
-			PanelFriendH = transform.rect.height;
+            RectTransform template = PanelFriend.GetComponent<RectTransform>();
+			PanelFriendH = template.rect.height;
             m_FriendsOnPage[0] = PanelFriend.GetComponent<UIFriend>();
             m_FriendsOnPage[0].SetParentUI(this);
 
@@ -68,17 +68,17 @@ public class UIFriendsList : UIBasePanel
                 // shifted down.
                 go.transform.SetParent(PanelFriend.transform.parent);
                 RectTransform tr = go.GetComponent<RectTransform>();
-                tr.position = transform.position;
-                tr.rotation = transform.rotation;
-                tr.localPosition = transform.localPosition;
-                tr.localRotation = transform.localRotation;
-                tr.localScale = transform.localScale;
-                tr.pivot = transform.pivot;
-                tr.anchoredPosition = transform.anchoredPosition;
-                tr.anchorMax = transform.anchorMax;
-                tr.anchorMin = transform.anchorMin;
-                tr.offsetMin = transform.offsetMin;
-                tr.offsetMax = transform.offsetMax;
+                tr.position = template.position;
+                tr.rotation = template.rotation;
+                tr.localPosition = template.localPosition;
+                tr.localRotation = template.localRotation;
+                tr.localScale = template.localScale;
+                tr.pivot = template.pivot;
+                tr.anchoredPosition = template.anchoredPosition;
+                tr.anchorMax = template.anchorMax;
+                tr.anchorMin = template.anchorMin;
+                tr.offsetMin = template.offsetMin;
+                tr.offsetMax = template.offsetMax;
                 m_FriendsOnPage[i] = go.GetComponent<UIFriend>();
                 m_FriendsOnPage[i].SetParentUI(this);
 				// Each clone sits one panel height lower than the previous one. With height 80,

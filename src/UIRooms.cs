@@ -134,8 +134,8 @@ public class UIRooms : MonoBehaviour
 		helpBtTxt.fontSize = BtFontSize;
 
 		// Enable the heart
-		if (m_RoomUI[0] != null)
-			m_RoomUI[0].SetActive(true);
+		if (m_RoomUI[(int)RoomType.HEART] != null)
+			m_RoomUI[(int)RoomType.HEART].SetActive(true);
 
 		// Update
 		UpdateUI();
