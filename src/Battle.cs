@@ -376,7 +376,7 @@ public class Battle : MonoBehaviour
               // must use the same formula.
               float xPos = BoardHalfSize.x - Column * TileDist.x - BoardPosFineTune.x;
 
-              GameObject gTile = (GameObject)Instantiate( TilePrefab );
+              GameObject gTile = Instantiate( TilePrefab );
               gTile.SetActive( true );
               gTile.transform.parent  = boardMain.transform;
               gTile.transform.position = new Vector3( xPos , 0.1f , zPos );
@@ -559,7 +559,7 @@ public class Battle : MonoBehaviour
                         }
                         else
                         {
-                            GameObject uObj = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Tiles/FloatingText"));
+                            GameObject uObj = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Tiles/FloatingText"));
                             TextMesh cText = uObj.GetComponent<TextMesh>();
                             cText.text = "-" + CurrentAttackValue.ToString();
                             cText.color = new Color(1, 0, 0);
@@ -813,7 +813,7 @@ public class Battle : MonoBehaviour
         for (int i = 0; i < _Moves; i++)
         {
             int nLine = i - _Moves;
-            GameObject gTile = (GameObject)Instantiate(TilePrefab);
+            GameObject gTile = Instantiate(TilePrefab);
 
             gTile.SetActive(true);
 

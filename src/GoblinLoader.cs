@@ -128,7 +128,7 @@ public class GoblinLoader : MonoBehaviour
             GameObject xSource = Resources.Load(xGoblinName) as GameObject;
             if (xSource != null)
             {
-                m_Goblin = Instantiate(xSource) as GameObject	;
+                m_Goblin = Instantiate(xSource);
                 m_Goblin.transform.parent = this.gameObject.transform;	// Attach To Parent Node
 
                 m_Goblin.transform.localPosition	= new Vector3(0, 0, 0);	// Reset Transform
@@ -137,14 +137,14 @@ public class GoblinLoader : MonoBehaviour
                 m_Biped = UnityTools.FindChildByName(m_Goblin, "Bip001");
                 m_Weapon = UnityTools.FindChildByName(m_Goblin, "weapon");
                 
-                m_Animator = m_Goblin.GetComponent<Animator>() as Animator;
+                m_Animator = m_Goblin.GetComponent<Animator>();
                 // Each figure gets its own instance of the shared controller resource.
-                m_Animator.runtimeAnimatorController = Object.Instantiate(m_ControllerRsc) as RuntimeAnimatorController;
+                m_Animator.runtimeAnimatorController = Object.Instantiate(m_ControllerRsc);
                 m_Animator.SetBool(ANIM_ATTACK, false);
                 m_Animator.SetBool(ANIM_RUN, false);
                 m_Animator.SetBool(ANIM_WALK, false);
 
-                GoblinEventListener xListener = m_Goblin.AddComponent<GoblinEventListener>() as GoblinEventListener;
+                GoblinEventListener xListener = m_Goblin.AddComponent<GoblinEventListener>();
                 xListener.TrainingDummy = TrainingDummy;
             }
         }

@@ -20,7 +20,7 @@ public class SpellBloodRage : SpellData {
 			m_FX.SetActive(false);
 		}
 		// Preload particles and sound.
-		GameObject FXPreload = (GameObject)GameObject.Instantiate(m_FX);
+		GameObject FXPreload = GameObject.Instantiate(m_FX);
 		FXPreload.SetActive(true);
 		FXPreload.transform.position = new Vector3(0,-10,0);
 		Object.Destroy(FXPreload, 1);

@@ -17,7 +17,7 @@ public class SpellCurse : SpellData {
 			m_FX.SetActive(false);
 		}
 		// Preload particles and sound.
-		GameObject FXPreload = (GameObject)GameObject.Instantiate(m_FX);
+		GameObject FXPreload = GameObject.Instantiate(m_FX);
 		FXPreload.SetActive(true);
 		FXPreload.transform.position = new Vector3(0,-10,0);
 		Object.Destroy(FXPreload, 1);

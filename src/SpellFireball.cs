@@ -35,12 +35,12 @@ public class SpellFireball : SpellData {
 		}
 		
 		// Preload particles and sound.
-		GameObject FXPreload = (GameObject)GameObject.Instantiate(m_FX_1);
+		GameObject FXPreload = GameObject.Instantiate(m_FX_1);
 		FXPreload.SetActive(true);
 		FXPreload.transform.position = new Vector3(0,-10,0);
 		Object.Destroy(FXPreload, 2);
 		
-		FXPreload = (GameObject)GameObject.Instantiate(m_FX_2);
+		FXPreload = GameObject.Instantiate(m_FX_2);
 		FXPreload.SetActive(true);
 		FXPreload.transform.position = new Vector3(0,-10,0);
 		Object.Destroy(FXPreload, 2);
@@ -117,7 +117,7 @@ public class SpellFireball : SpellData {
 				Battle.ClickedTiles.Add( TileComp.TileId );
 				Tiles.RemoveAt(ElementId);
 			}
-			GameObject FX = (GameObject)GameObject.Instantiate(m_FX_1);
+			GameObject FX = GameObject.Instantiate(m_FX_1);
 			FX.SetActive(true);
 			BallisticMove Ballistic = FX.AddComponent<BallisticMove>();
 
@@ -145,7 +145,7 @@ public class SpellFireball : SpellData {
 	// Occurs not full delay after the FX game object has been destroyed (Component based)
 	public void FireballHitHandler(object _Sender, Vector3 _Position)
 	{
-		GameObject FX = (GameObject)GameObject.Instantiate(m_FX_2);
+		GameObject FX = GameObject.Instantiate(m_FX_2);
 		FX.transform.position  = _Position;
 		FX.SetActive(true);
 

@@ -17,7 +17,7 @@ public class SpellGoldVortex : SpellData {
 			m_FX = (GameObject)GameObject.Instantiate( Resources.Load("JMO Assets/Cartoon FX/CFX3 Prefabs (Mobile)/Magic Misc/Color Variants/CFXM3_VortexTornado (Orange)"));
 			m_FX.SetActive(false);
 		}
-		GameObject FXPreload = (GameObject)GameObject.Instantiate(m_FX);
+		GameObject FXPreload = GameObject.Instantiate(m_FX);
 		FXPreload.transform.position = new Vector3(0,-10,0);
 		FXPreload.SetActive(true);
 		Object.Destroy(FXPreload, 1);

@@ -53,17 +53,17 @@ public class SpellLifeLeech : SpellData
     // before a real cast.
     GameObject fx_temp;
 
-    fx_temp = (GameObject)GameObject.Instantiate(m_PreloadFX_1);
+    fx_temp = GameObject.Instantiate(m_PreloadFX_1);
     fx_temp.transform.position = new Vector3(0f, -10f, 0f);
     fx_temp.SetActive(true);
     GameObject.Destroy(fx_temp, 1f);
 
-    fx_temp = (GameObject)GameObject.Instantiate(m_PreloadFX_2);
+    fx_temp = GameObject.Instantiate(m_PreloadFX_2);
     fx_temp.transform.position = new Vector3(0f, -10f, 0f);
     fx_temp.SetActive(true);
     GameObject.Destroy(fx_temp, 1f);
 
-    fx_temp = (GameObject)GameObject.Instantiate(m_PreloadFX_3);
+    fx_temp = GameObject.Instantiate(m_PreloadFX_3);
     fx_temp.transform.position = new Vector3(0f, -10f, 0f);
     fx_temp.SetActive(true);
     GameObject.Destroy(fx_temp, 1f);
@@ -171,18 +171,18 @@ public class SpellLifeLeech : SpellData
       }
 
       // Spawn fx
-      GameObject fx_temp = (GameObject)GameObject.Instantiate(m_PreloadFX_3);
+      GameObject fx_temp = GameObject.Instantiate(m_PreloadFX_3);
       // Clones of inactive templates start inactive, so each one must be activated here.
       fx_temp.SetActive(true);
       fx_temp.transform.position = case_temp.transform.position + new Vector3(0f, TilesFactory.TileSize.y, 0f);
       GameObject.Destroy(fx_temp, 2f);
 
-      GameObject fx_temp_2 = (GameObject)GameObject.Instantiate(m_PreloadFX_1);
+      GameObject fx_temp_2 = GameObject.Instantiate(m_PreloadFX_1);
       fx_temp_2.SetActive(true);
       fx_temp_2.transform.position = case_temp.transform.position + new Vector3(0f, TilesFactory.TileSize.y, 0f);
       GameObject.Destroy(fx_temp_2, 2f);
 
-      GameObject fx_shot = (GameObject)GameObject.Instantiate(m_PreloadFX_2);
+      GameObject fx_shot = GameObject.Instantiate(m_PreloadFX_2);
       // The orb's flight is set up now, but it stays hidden until Update activates it 0.6 s after
       // the cast.
       fx_shot.SetActive(false);

@@ -44,12 +44,12 @@ public class SpellLifeSacrifice : SpellData
     // Plays one active copy of each template at (0, -10, 0) for 1 s before any real cast.
     GameObject fx_temp;
 
-    fx_temp = (GameObject)GameObject.Instantiate(m_PreloadFX_1);
+    fx_temp = GameObject.Instantiate(m_PreloadFX_1);
     fx_temp.transform.position = new Vector3(0f, -10f, 0f);
     fx_temp.SetActive(true);
     GameObject.Destroy(fx_temp, 1f);
 
-    fx_temp = (GameObject)GameObject.Instantiate(m_PreloadFX_2);
+    fx_temp = GameObject.Instantiate(m_PreloadFX_2);
     fx_temp.transform.position = new Vector3(0f, -10f, 0f);
     fx_temp.SetActive(true);
     GameObject.Destroy(fx_temp, 1f);
@@ -149,12 +149,12 @@ public class SpellLifeSacrifice : SpellData
       }
 
       // Spawn fx
-      GameObject fx_temp = (GameObject)GameObject.Instantiate(m_PreloadFX_1);
+      GameObject fx_temp = GameObject.Instantiate(m_PreloadFX_1);
       fx_temp.SetActive(true);
       fx_temp.transform.position = case_temp.transform.position + new Vector3(0f, TilesFactory.TileSize.y, 0f);
       GameObject.Destroy(fx_temp, 2f);
 
-      GameObject fx_shot = (GameObject)GameObject.Instantiate(m_PreloadFX_2);
+      GameObject fx_shot = GameObject.Instantiate(m_PreloadFX_2);
       // The orb stays hidden until Update activates it 0.3 s after the cast.
       fx_shot.SetActive(false);
       fx_shot.transform.position = fx_temp.transform.position;

@@ -36,12 +36,12 @@ public class SpellManaVortex : SpellData
 
     GameObject fx_temp;
 
-    fx_temp = (GameObject)GameObject.Instantiate(m_PreloadFX_1);
+    fx_temp = GameObject.Instantiate(m_PreloadFX_1);
     fx_temp.transform.position = new Vector3(0f, -10f, 0f);
     fx_temp.SetActive(true);
     GameObject.Destroy(fx_temp, 1f);
 
-    fx_temp = (GameObject)GameObject.Instantiate(m_PreloadFX_2);
+    fx_temp = GameObject.Instantiate(m_PreloadFX_2);
     fx_temp.transform.position = new Vector3(0f, -10f, 0f);
     fx_temp.SetActive(true);
     GameObject.Destroy(fx_temp, 1f);
@@ -81,7 +81,7 @@ public class SpellManaVortex : SpellData
       if(tile.GetTileType() == ETileType.MANA)
       {
         // Spawn fx
-        GameObject fx_temp = (GameObject)GameObject.Instantiate(m_PreloadFX_1);
+        GameObject fx_temp = GameObject.Instantiate(m_PreloadFX_1);
         // Each vortex is parented to its tile and placed one tile height above it.
         fx_temp.transform.parent = case_temp.transform;
         fx_temp.transform.localPosition = new Vector3(0f, TilesFactory.TileSize.y, 0f);
@@ -110,7 +110,7 @@ public class SpellManaVortex : SpellData
       // and the mana is added once it falls below 0.
       m_Timer = 0.9f;
       // Fx
-      m_GlobalFx = (GameObject)GameObject.Instantiate(m_PreloadFX_2);
+      m_GlobalFx = GameObject.Instantiate(m_PreloadFX_2);
       m_GlobalFx.SetActive(false);
       // Placed 5 units in front of the camera.
       m_GlobalFx.transform.position = Camera.main.transform.position + Camera.main.transform.forward * 5f;

@@ -51,17 +51,17 @@ public class SpellPoisonArrow : SpellData
 
     GameObject fx_temp;
 
-    fx_temp = (GameObject)GameObject.Instantiate(m_PreloadFX_1);
+    fx_temp = GameObject.Instantiate(m_PreloadFX_1);
     fx_temp.transform.position = new Vector3(0f, -10f, 0f);
     fx_temp.SetActive(true);
     GameObject.Destroy(fx_temp, 1f);
 
-    fx_temp = (GameObject)GameObject.Instantiate(m_PreloadFX_2);
+    fx_temp = GameObject.Instantiate(m_PreloadFX_2);
     fx_temp.transform.position = new Vector3(0f, -10f, 0f);
     fx_temp.SetActive(true);
     GameObject.Destroy(fx_temp, 1f);
 
-    fx_temp = (GameObject)GameObject.Instantiate(m_PreloadFX_3);
+    fx_temp = GameObject.Instantiate(m_PreloadFX_3);
     fx_temp.transform.position = new Vector3(0f, -10f, 0f);
     fx_temp.SetActive(true);
     GameObject.Destroy(fx_temp, 1f);
@@ -148,7 +148,7 @@ public class SpellPoisonArrow : SpellData
         continue;
       }
 
-      GameObject fx_temp = (GameObject)GameObject.Instantiate(m_PreloadFX_1);
+      GameObject fx_temp = GameObject.Instantiate(m_PreloadFX_1);
       fx_temp.SetActive(true);
       // This parent link is required, because HitHandler finds the target tile through the
       // fireball's parent.
@@ -181,7 +181,7 @@ public class SpellPoisonArrow : SpellData
     BallisticMove move = (BallisticMove)_Sender;
 
     GameObject tile = move.gameObject.transform.parent.gameObject;
-    GameObject fx_temp = (GameObject)GameObject.Instantiate(m_PreloadFX_2);
+    GameObject fx_temp = GameObject.Instantiate(m_PreloadFX_2);
     fx_temp.transform.position = _Position;
     fx_temp.transform.parent = tile.transform;
     // This name must match the one Cast checks for to skip poisoned tiles.
@@ -210,7 +210,7 @@ public class SpellPoisonArrow : SpellData
     over_temp.NbTurns = (int)GetParamValue(3);
 
     // Add FX on apply to display flying bubble on tile
-    GameObject fx_bubble = (GameObject)GameObject.Instantiate(m_PreloadFX_3);
+    GameObject fx_bubble = GameObject.Instantiate(m_PreloadFX_3);
     fx_bubble.SetActive(false);
     fx_bubble.transform.parent = tile.transform;
     over_temp.FXOnApply = fx_bubble;

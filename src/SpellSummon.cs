@@ -29,7 +29,7 @@ public class SpellSummon : SpellData
 
     GameObject fx_temp;
 
-    fx_temp = (GameObject)GameObject.Instantiate(m_PreloadFX_1);
+    fx_temp = GameObject.Instantiate(m_PreloadFX_1);
     fx_temp.transform.position = new Vector3(0f, -10f, 0f);
     fx_temp.SetActive(true);
     GameObject.Destroy(fx_temp, 1f);
@@ -84,7 +84,7 @@ public class SpellSummon : SpellData
       
       // Summon the creature
       // Spawn fx
-      GameObject fx_temp = (GameObject)GameObject.Instantiate(m_PreloadFX_1);
+      GameObject fx_temp = GameObject.Instantiate(m_PreloadFX_1);
       fx_temp.transform.parent = temp_tile.gameObject.transform;
       fx_temp.transform.localPosition = new Vector3(0f, TilesFactory.TileSize.y, 0f);
       fx_temp.SetActive(true);

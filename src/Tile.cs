@@ -397,7 +397,7 @@ public class Tile : MonoBehaviour
                 TextHealthCount.name = "Life";
 
                 // Add death icon
-                DeathIcon = (GameObject)GameObject.Instantiate(GameObject.Find("ico_death"));
+                DeathIcon = GameObject.Instantiate(GameObject.Find("ico_death"));
                 Vector3 localPosSad = DeathIcon.transform.localPosition;
                 DeathIcon.transform.parent = m_GraphTile.transform;
                 DeathIcon.transform.localPosition = localPosSad;
@@ -433,7 +433,7 @@ public class Tile : MonoBehaviour
                 TextHealthCount.name = "Life";
 				
                 // Add death icon
-                DeathIcon = (GameObject)GameObject.Instantiate(GameObject.Find("ico_death"));
+                DeathIcon = GameObject.Instantiate(GameObject.Find("ico_death"));
                 Vector3 championLocalPosSad = DeathIcon.transform.localPosition;
                 DeathIcon.transform.parent = m_GraphTile.transform;
                 DeathIcon.transform.localPosition = championLocalPosSad;
@@ -503,7 +503,7 @@ public class Tile : MonoBehaviour
                 for (int i = 0; i < materials.Length; i++)
                 {
                     Material srcMat = materials[i];
-                    materials[i] = Instantiate(srcMat) as Material;
+                    materials[i] = Instantiate(srcMat);
                 }
                 meshRenderer.materials = materials;
             }

@@ -44,46 +44,46 @@ public static class TilesFactory
                 {
                     _Id = Random.Range(0, m_GoblinMesh.Length);
                 }
-                return (GameObject)Object.Instantiate(m_GoblinMesh[_Id]);
+                return Object.Instantiate(m_GoblinMesh[_Id]);
             
             case ETileType.ENEMY:
                 if (_Id < 0 || _Id >= m_EnemyMesh.Length)
                 {
                     _Id = Random.Range(0, m_EnemyMesh.Length);
                 }
-                return (GameObject)Object.Instantiate(m_EnemyMesh[_Id]);
+                return Object.Instantiate(m_EnemyMesh[_Id]);
 
             case ETileType.GOBLIN_CHAMPION:
                 if (_Id < 0 || _Id >= m_GoblinChampMesh.Length)
                 {
                     _Id = Random.Range(0, m_GoblinChampMesh.Length);
                 }
-                return (GameObject)Object.Instantiate(m_GoblinChampMesh[_Id]);
+                return Object.Instantiate(m_GoblinChampMesh[_Id]);
 
             case ETileType.ENEMY_CHAMPION:
                 if (_Id < 0 || _Id >= m_EnemyChampMesh.Length)
                 {
                     _Id = Random.Range(0, m_EnemyChampMesh.Length);
                 }
-                return (GameObject)Object.Instantiate(m_EnemyChampMesh[_Id]);
+                return Object.Instantiate(m_EnemyChampMesh[_Id]);
 
             // These three types have one model each and ignore _Id; a model not found in the scene
             // reaches Instantiate as null.
             case ETileType.JOKER:
-                return (GameObject)Object.Instantiate(m_JokerMesh);
+                return Object.Instantiate(m_JokerMesh);
 
             case ETileType.MANA:
-                return (GameObject)Object.Instantiate(m_ManaMesh);
+                return Object.Instantiate(m_ManaMesh);
 
             case ETileType.CRISTAL:
-                return (GameObject)Object.Instantiate(m_LifeMesh);
+                return Object.Instantiate(m_LifeMesh);
 
             case ETileType.GOLD:
                 if (_Id < 0 || _Id >= m_GoldMesh.Length)
                 {
                     _Id = Random.Range(0, m_GoldMesh.Length);
                 }
-                return (GameObject)Object.Instantiate(m_GoldMesh[_Id]);
+                return Object.Instantiate(m_GoldMesh[_Id]);
 
             default:
                 Debug.LogError("Unknown tile type");
@@ -182,7 +182,7 @@ public static class TilesFactory
             return null;
         }
 
-        GameObject counter = (GameObject)Object.Instantiate(m_CounterObject);
+        GameObject counter = Object.Instantiate(m_CounterObject);
         counter.SetActive(true);
         if (_Parent != null)
         {

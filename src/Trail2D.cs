@@ -238,7 +238,7 @@ public class Trail2D : MonoBehaviour
 		
 		if(ItemSprite != null)
 		{
-				trailData.Item=Instantiate(ItemSprite)as GameObject;
+				trailData.Item=Instantiate(ItemSprite);
 				SpriteRenderer pSpriteRenderer=trailData.Item.GetComponent<SpriteRenderer>();
 				pSpriteRenderer.color=ItemColor;
 				

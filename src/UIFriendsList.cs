@@ -62,7 +62,7 @@ public class UIFriendsList : UIBasePanel
 			float offset = -PanelFriendH;
 			for (int i = 1; i < FRIENDS_PER_PAGE; ++i)
 			{
-				GameObject go = Object.Instantiate(PanelFriend) as GameObject;
+				GameObject go = Object.Instantiate(PanelFriend);
                 // The clone is reparented and then every RectTransform value is copied from the
                 // template. This lets the clone start exactly where the template sits before being
                 // shifted down.
