@@ -159,10 +159,10 @@ public class CreatureData : SaveCheck
                     if (!m_Unlocked)
                     {
                         m_Unlocked = true;
-                        // Covers the first five RoomType values. Any room that can still upgrade
+                        // Covers every RoomType value. Any room that can still upgrade
                         // keeps the creature locked; 5 is returned as the level shown in the
                         // unlock text.
-                        for (int i = 0; i < 5; i++)
+                        for (int i = 0; i < (int)RoomType.COUNT; i++)
                         {
                             RoomData r = Singleton<Main>.Instance.Player.GetRoomData((RoomType)i);
                             if (r.CanUpgrade())

@@ -65,7 +65,7 @@ public class UIBattle : MonoBehaviour
 		GameObject bgDown = UnityTools.FindChildByName(this.gameObject, "bg_down");
 		// Avatar portraits are numbered 1 to 3 and match the EAvatar value cast to int, so only
 		// the one for the player's avatar stays active.
-		for (int i = 1; i < 4; ++i)
+		for (int i = (int)EAvatar.WITCH; i < (int)EAvatar.COUNT; ++i)
 		{
 			string avatarBgName = "mini_avatar_0"+i+"_bg";
 			GameObject go = UnityTools.FindChildByName(bgDown, avatarBgName);
@@ -179,7 +179,7 @@ public class UIBattle : MonoBehaviour
 		this.m_FriendAvatar = new GameObject[3];
 		// Friend avatars are numbered 1 to 3 like EAvatar but stored at index i-1, so slot 0 holds
 		// avatar 1.
-		for (int i = 1; i < 4; i++)
+		for (int i = (int)EAvatar.WITCH; i < (int)EAvatar.COUNT; i++)
 		{
 			this.m_FriendAvatar[i-1] = UnityTools.FindChildByName(bgChampion, "friend_avatar_0"+i+"_bg");
 		}
@@ -280,7 +280,7 @@ public class UIBattle : MonoBehaviour
 			this.m_EnemyName.text = Battle.EnemyFriend.Nickname;
 			
 			// friend avatar sprite
-			for (int i = 1; i < 4; ++i)
+			for (int i = (int)EAvatar.WITCH; i < (int)EAvatar.COUNT; ++i)
 			{
 				this.m_FriendAvatar[i-1].SetActive((int)Battle.EnemyFriend.Avatar == i);
 			}
@@ -309,7 +309,7 @@ public class UIBattle : MonoBehaviour
 			m_EnemyName.text = string.Empty;
 
 			// hide friend avatars
-			for (int i = 1; i < 4; ++i)
+			for (int i = (int)EAvatar.WITCH; i < (int)EAvatar.COUNT; ++i)
 			{
 				this.m_FriendAvatar[i-1].SetActive(false);
 			}

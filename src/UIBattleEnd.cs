@@ -85,7 +85,7 @@ public class UIBattleEnd : UIBasePanel
 		}
 		
 		// player avatar
-		for (int i = 1; i < 4; ++i)
+		for (int i = (int)EAvatar.WITCH; i < (int)EAvatar.COUNT; ++i)
 		{
 			GameObject go = UnityTools.FindChildByName(this.gameObject, "mini_avatar_0"+i+"_bg");
 			if (go != null)

@@ -8,7 +8,7 @@ public class UICreatureDetails : MonoBehaviour
 	/// <summary>
 	/// Indexed by (int)CreatureType; Open uses all 7 entries.
 	/// </summary>
-	public GameObject[] Creatures = new GameObject[7];
+	public GameObject[] Creatures = new GameObject[(int)CreatureType.COUNT];
 	private Text        m_CreatureName;
 	private Text        m_CreatureDesc;
 
@@ -18,7 +18,7 @@ public class UICreatureDetails : MonoBehaviour
 			return;
 
 		// Some constant sanity checks
-		for (int i = 0; i < 7; i++)
+		for (int i = 0; i < (int)CreatureType.COUNT; i++)
 		{
 			if (Creatures[i] == null)
 				Debug.LogError("Please specify the creature GameObject " + (CreatureType)i);
@@ -52,7 +52,7 @@ public class UICreatureDetails : MonoBehaviour
 			m_CreatureDesc.text = _Creature.GetUnlockDesc();
 
 		// Gotta activate the right only
-		for (int i = 0; i < 7; i++)
+		for (int i = 0; i < (int)CreatureType.COUNT; i++)
 		{
 			// Only the portrait matching the creature's type stays shown, and only when unlocked.
 			Creatures[i].SetActive(unlocked && i == (int)_Creature.Type);

@@ -18,7 +18,7 @@ public class UIFriend : MonoBehaviour
 	/// <summary>
 	/// Index 0 is unused; avatars are stored at their EAvatar value 1 to 3.
 	/// </summary>
-	private GameObject[] m_Avatars = new GameObject[4]; // avatar icons
+	private GameObject[] m_Avatars = new GameObject[(int)EAvatar.COUNT]; // avatar icons
 
     private FriendData m_FriendData;
     private UIFriendsList m_UIList = null;
@@ -45,7 +45,7 @@ public class UIFriend : MonoBehaviour
 		m_Taunt = UnityTools.FindChildComponentdByName<Text>(this.gameObject, "taunt");
 		m_BtTaunt = UnityTools.FindChildComponentdByName<Button>(this.gameObject, "button_taunt");
 		m_BtDelete = UnityTools.FindChildComponentdByName<Button>(this.gameObject, "button_delete");
-		for (int i = 1; i < 4; ++i)
+		for (int i = (int)EAvatar.WITCH; i < (int)EAvatar.COUNT; ++i)
 		{
 			this.m_Avatars[i] = UnityTools.FindChildByName(this.gameObject, "mini_avatar_0"+i+"_bg");
 		}
@@ -83,7 +83,7 @@ public class UIFriend : MonoBehaviour
 		m_BtDelete.interactable = true;
 		
 		m_Level.text = _Friend.Level.ToString();
-		for (int i = 1; i < 4; ++i)
+		for (int i = (int)EAvatar.WITCH; i < (int)EAvatar.COUNT; ++i)
 		{
 			m_Avatars[i].SetActive((int)_Friend.Avatar == i);
 		}

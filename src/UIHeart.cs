@@ -39,7 +39,7 @@ public class UIHeart : MonoBehaviour
 
             // Portrait children are numbered 1 to 3 to match the EAvatar value, and only the
             // player's avatar is shown.
-            for (int i = 1; i < 4; ++i)
+            for (int i = (int)EAvatar.WITCH; i < (int)EAvatar.COUNT; ++i)
             {
                 GameObject go = UnityTools.FindChildByName(gameObject, "mini_avatar_0" + i + "_bg");
                 if (go != null)

@@ -76,7 +76,7 @@ public class UIIntro : MonoBehaviour {
 
 		// The screen is kept awake during the unattended intro; ShowDialog restores the system
 		// setting.
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 	}
 
 	//
@@ -92,7 +92,7 @@ public class UIIntro : MonoBehaviour {
 		objNow.fontSize	= Screen.height * 19 / 700 + 1;
 		m_Dialog = true;
 
-		Screen.sleepTimeout = (int)SleepTimeout.SystemSetting;
+		Screen.sleepTimeout = SleepTimeout.SystemSetting;
 	}
 
 	// Update is called once per frame

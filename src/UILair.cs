@@ -8,14 +8,14 @@ public class UILair : MonoBehaviour
 {
 
 	public GameObject	CreaturePanel;
-	public UICreatureButton[] CreatureButtons = new UICreatureButton[7];
+	public UICreatureButton[] CreatureButtons = new UICreatureButton[(int)CreatureType.COUNT];
 
 	private int m_Level;
 
 	private void Start()
 	{
 		if(CreaturePanel == null) Debug.LogError("Please specify the fullscreen creature panel");
-		for(int i=0;i<7;++i){
+		for(int i=0;i<(int)CreatureType.COUNT;++i){
 			if(CreatureButtons[i] == null) Debug.LogError("Please specify the creature button group of "+(CreatureType)i);
 		}		
 		m_Level = Singleton<Main>.Instance.Player.GetRoomData(RoomType.LAIR).m_Level;

@@ -22,17 +22,17 @@ public class UIRooms : MonoBehaviour
 	private GameObject m_MiniSkillPoints = null;
 	private Text m_MiniSkillPointsText = null;
 	private Button m_BtUpgradeRoom = null;
-	private Button[] m_BtRooms = new Button[5];
+	private Button[] m_BtRooms = new Button[(int)RoomType.COUNT];
 
 	public UIHelpPanel	HelpPanel = null;
 	public UITuto		TutoPanel = null;
 	public UIInApp		InAppShop = null;
 	public UIRater		Rater = null;
 
-	public GameObject[]	m_RoomUI = new GameObject[5];
+	public GameObject[]	m_RoomUI = new GameObject[(int)RoomType.COUNT];
 	public GameObject	FightArrow = null;
 	public GameObject	UpgradeArrow = null;
-	public GameObject[] RoomArrows = new GameObject[5];
+	public GameObject[] RoomArrows = new GameObject[(int)RoomType.COUNT];
 
 	private float		m_UpdateTimer = 0.0f;
 	private float		m_AmbiantSFXTimer = 0.0f;
@@ -100,7 +100,7 @@ public class UIRooms : MonoBehaviour
 		// Gold value
 		m_GoldValue = UnityTools.FindChildComponentdByName<Text>(gameObject,"gold_Text");
 
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < (int)RoomType.COUNT; i++)
 		{
 			m_BtRooms[i] = UnityTools.FindChildComponentdByName<Button>(gameObject,"button_room"+(i+1));
 
@@ -373,7 +373,7 @@ public class UIRooms : MonoBehaviour
 		m_GoldValue.text = player.Money.ToString();
 
 		// Enable/Disable button
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < (int)RoomType.COUNT; i++)
 		{
 			// Room buttons are indexed by the RoomType value, so the button for the current room
 			// is disabled. This relies on RoomType values 0 to 4 matching button_room1 to
@@ -535,7 +535,7 @@ public class UIRooms : MonoBehaviour
 		if (!Ready)	return;
 
 		// Out-of-range ids are only logged. The code still goes on and casts the id to RoomType.
-		if ((_Id < 0) || (_Id >= 5))
+		if ((_Id < 0) || (_Id >= (int)RoomType.COUNT))
 			Debug.LogError("Invalid room id");
 
 		RoomType room_type = (RoomType)_Id;

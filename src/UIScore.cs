@@ -298,7 +298,7 @@ public class UIScore : MonoBehaviour
 		}
 		m_XpTotal = m_XpBase + m_XpBoost + m_XpMegaBonus;
 
-		for (int i=1; i<4; i++)
+		for (int i=(int)EAvatar.WITCH; i<(int)EAvatar.COUNT; i++)
 		{
 			GameObject child = UnityTools.FindChildByName(gameObject, "mini_avatar_0" + i + "_bg");
 			if (child != null)

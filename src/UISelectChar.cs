@@ -62,7 +62,7 @@ public class UISelectChar : MonoBehaviour
 
 	public void UpdateUI()
 	{
-		for (int i=1; i<4; i++)
+		for (int i=(int)EAvatar.WITCH; i<(int)EAvatar.COUNT; i++)
 		{
 			string name = "avatar0" + i;
 			GameObject go = UnityTools.FindChildByName(this.gameObject, name);

@@ -15,9 +15,9 @@ public class UITilesHelp : MonoBehaviour
 		if (m_Animator == null)
 		{
 			m_Animator = gameObject.GetComponent<Animator>();
-			// Covers the first eight ETileType values by cast; a missing label is skipped, and the
+			// Covers every ETileType value by cast; a missing label is skipped, and the
 			// text key is the lower-cased type name.
-			for (int i=0; i<8; i++)
+			for (int i=0; i<(int)ETileType.COUNT; i++)
 			{
 				ETileType eType = (ETileType)i;
 				Text pText = UnityTools.FindChildComponentdByName<Text>(gameObject, "HelpTile_"+eType.ToString());

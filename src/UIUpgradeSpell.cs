@@ -11,7 +11,7 @@ public class UIUpgradeSpell : MonoBehaviour
     // ----------------------------------------------------
     private float m_Timer;
     private Animator m_Animator;
-    public GameObject[] m_SpellsUI = new GameObject[10];
+    public GameObject[] m_SpellsUI = new GameObject[(int)SpellType.COUNT];
     protected UILibrary m_Library;
 
 	/// <summary>
@@ -43,7 +43,7 @@ public class UIUpgradeSpell : MonoBehaviour
 		// levels from the player. Either way the pending spend is cleared.
 		if (m_Spells == null)
 		{
-			m_Spells = new SpellData[10];
+			m_Spells = new SpellData[(int)SpellType.COUNT];
 			for (int i=0; i<m_Spells.Length; i++)
 			{
 				m_Spells[i] = SpellFactory.Create((SpellType)i);
@@ -174,7 +174,7 @@ public class UIUpgradeSpell : MonoBehaviour
 		// Active Spells
 		LocalisedText pLoc = Singleton<Main>.Instance.Text;
 		// Ten groups "spellunlock_group_1".."spellunlock_group_10" map by index onto m_Spells.
-		for (int i=0; i<10; i++)
+		for (int i=0; i<(int)SpellType.COUNT; i++)
 		{
 			// Keep the reference would be more efficient but we would have to update them each time we resize the library
 			if (m_SpellsUI[i] == null)
@@ -339,8 +339,8 @@ public class UIUpgradeSpell : MonoBehaviour
 		if (_Result == UISimpleDialog.EResult.YES && Singleton<Main>.Instance.Player.UseMoney(Singleton<Main>.Instance.Player.GetSpellResetCost()))
 		{
 			int iGain = 0;
-			SpellData[] sDatas = new SpellData[10];
-			for (int i=0; i<10; i++)
+			SpellData[] sDatas = new SpellData[(int)SpellType.COUNT];
+			for (int i=0; i<(int)SpellType.COUNT; i++)
 			{
 				// Reset all levels to 0 and give back skill points
 				if (Singleton<Main>.Instance.Player.GetSpellData((SpellType)i).Level > 0)
