@@ -10,7 +10,7 @@ using AState = AccountManager.EState;
 using Method = GameServer.EAuthMethod;
 
 /// <summary>
-/// Job 18 (server account and sign-in) and the cloud save restore, through AccountManager, the
+/// The server account and sign-in and the cloud save restore, through AccountManager, the
 /// profile panel (UIAccount) and the main menu's account part, against the server stand-in.
 /// </summary>
 public class AccountTests : ServerGameTest
